@@ -1,0 +1,108 @@
+using SAP.Middleware.Connector;
+using System;
+using System.Data;
+using System.Windows.Forms;
+using System.Configuration;
+using System.ComponentModel;
+
+
+namespace SAP_NET_App
+{
+    class WBSElements : SAPConnectorInterface
+    {
+        private RfcDestination rfcDestination;
+        public BackgroundWorker bw;
+        Json json = new Json(ConfigurationManager.AppSettings["NAME"]);
+        private DataTable dt = new DataTable();
+        public DatabaseDownloadForm dd = new DatabaseDownloadForm();
+
+        public WBSElements(BackgroundWorker worker)
+        {
+            bw = worker;
+        }
+
+        public int GetWBSElements(CustomProgressBar pb, string destinationName, int pbSections)
+        {
+            int rowsExported = 0;
+            dt.Clear();
+
+            dt.Columns.Add("PSPNR");
+            dt.Columns.Add("POSID");
+            dt.Columns.Add("POST1");
+            dt.Columns.Add("OBJNR");
+            dt.Columns.Add("PBUKR");
+            dt.Columns.Add("WERKS");
+
+            try
+            {
+                rfcDestination = RfcDestinationManager.GetDestination(destinationName);
+                if (rfcDestination != null)
+                {
+
+                    RfcRepository repo = rfcDestination.Repository;
+                    IRfcFunction func = repo.CreateFunction("RFC_READ_TABLE");
+
+                    func.SetValue("QUERY_TABLE", "PRPS");
+                    func.SetValue("DELIMITER", ";");
+                    func.SetValue("NO_DATA", "");
+
+                    IRfcTable table1 = func.GetTable("FIELDS");
+                    table1.Append();
+                    table1.SetValue("FIELDNAME", "PSPNR");
+                    table1.Append();
+                    table1.SetValue("FIELDNAME", "POSID");
+                    table1.Append();
+                    table1.SetValue("FIELDNAME", "POST1");
+                    table1.Append();
+                    table1.SetValue("FIELDNAME", "OBJNR");
+                    table1.Append();
+                    table1.SetValue("FIELDNAME", "PBUKR");
+                    table1.Append();
+                    table1.SetValue("FIELDNAME", "WERKS");
+
+                    IRfcTable table4 = func.GetTable("OPTIONS");
+                    table4.Append();
+                    table4.SetValue("TEXT", "POSID LIKE 'K%'");
+
+                    func.Invoke(rfcDestination);
+
+                    IRfcTable table5 = func.GetTable("DATA");
+
+                    int count = (int)table5.Count;
+
+                    decimal percentSegment = pbSections / (decimal)count;
+                    decimal percent = percentSegment;
+
+                    foreach (IRfcStructure structure in table5)
+                    {
+
+                        String rowString = structure.GetValue("WA").ToString();
+
+                        String[] rowData = rowString.Split(';');
+
+                        DataRow dr = dt.NewRow();
+                        dr["PSPNR"] = rowData[0].ToString().Trim();
+                        dr["POSID"] = rowData[1].ToString().Trim();
+                        dr["POST1"] = rowData[2].ToString().Trim();
+                        dr["OBJNR"] = rowData[3].ToString().Trim();
+                        dr["PBUKR"] = rowData[4].ToString();
+                        dr["WERKS"] = rowData[5].ToString();
+                        dt.Rows.Add(dr);
+                        rowsExported++;
+                        bw.ReportProgress(Convert.ToInt32(percent));
+                        percent = percent + percentSegment;
+
+                    }
+
+                    json.serialize(dt, "PRPS");
+                }
+
+                return rowsExported;
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Get WBS Elements (PRPS) error: " + ex.Message);
+            }
+        }
+    }
+}
