@@ -1,15 +1,29 @@
-namespace SAP_NET_App
+namespace SAP_NET_App.Properties
 {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.4.0.0")]
-    internal sealed class App : global::System.Configuration.ApplicationSettingsBase
+    internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
     {
-        private static App defaultInstance = ((App)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new App())));
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
 
-        public static App Default
+        public static Settings Default
         {
             get
             {
                 return defaultInstance;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string CheckedItemsScope
+        {
+            get
+            {
+                return ((string)(this["CheckedItemsScope"]));
+            }
+            set
+            {
+                this["CheckedItemsScope"] = value;
             }
         }
     }

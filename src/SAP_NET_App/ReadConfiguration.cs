@@ -4,7 +4,7 @@ using System.Configuration;
 using System.ComponentModel;
 using SAP.Middleware.Connector;
 using System.Data;
-using static SAP_NET_App.DatabaseDownloads;
+using SAP_NET_App.DatabaseDownloads;
 using System.Diagnostics;
 
 namespace SAP_NET_App

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using SAP.Middleware.Connector;
 
-namespace SAP_NET_App
+namespace SAP_NET_App.DownloadClasses
 {
     class ChangeMaster : SAPConnectorInterface
     {
