@@ -139,6 +139,7 @@ namespace SAP_NET_App
             this.buttonBackup.TabIndex = 8;
             this.buttonBackup.Text = "Export to Excel";
             this.buttonBackup.UseVisualStyleBackColor = true;
+            this.buttonBackup.Click += new System.EventHandler(this.buttonBackup_Click);
             // 
             // buttonAddEmptyRows
             // 

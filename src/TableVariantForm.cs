@@ -58,7 +58,23 @@ namespace SAP_NET_App
         }
         private void buttonLoadData_Click(object sender, EventArgs e)
         {
+            SAPTableVariantConnection connector = new SAPTableVariantConnection();
+            dtc = connector.ReadTableVariant("ORDER_BOM_QTY");
+            dv = null;
+            dataGridView1.DataSource = dtc;
+            comboBoxSalesOrder.Items.Clear();
+            comboBoxWP.Items.Clear();
+            refreshTable();
+            populateSalesOrderComboBox();
+            populateWPComboBox();
+        }
 
+        private void buttonBackup_Click(object sender, EventArgs e)
+        {
+            Json json = new Json(System.Configuration.ConfigurationManager.AppSettings["NAME"]);
+            json.serialize(dtc, "ORDER_BOM_QTY");
+            JsonToExcel excel = new JsonToExcel();
+            excel.createExcel("ORDER_BOM_QTY");
         }
         public void refreshTable()
         {

@@ -44,6 +44,7 @@ namespace SAP_NET_App
                 val = val + step;
                 Debug.WriteLine("E BOM exported: " + i);
             }
+            json.serialize(dtbomResultSet, "ORDER_CONFIGS");
             return vconfig.Count;
         }
         public void ReadDesign( string destinationName, int pbSections)

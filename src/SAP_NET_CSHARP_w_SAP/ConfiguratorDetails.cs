@@ -35,6 +35,8 @@ namespace SAP_NET_App
             DataTable dtMerged = new DataTable();
 
             // load data from current configurator data
+            LoadClass(pb, pbSections, "508", "KSML_508");
+            LoadClass(pb, pbSections, "510", "KSML_510");
             DataTable ksml508 = JsonConvert.DeserializeObject<DataTable>(File.ReadAllText(path + "KSML_508.json"));
             DataTable ksml510 = JsonConvert.DeserializeObject<DataTable>(File.ReadAllText(path + "KSML_510.json"));
 

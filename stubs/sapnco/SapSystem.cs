@@ -24,6 +24,18 @@ namespace SAP.Middleware.Connector
             { "RFC_READ_TABLE", ReadTable },
             { "CARD_TABLE_READ_ENTRIES", ReadVariantTable },
             { "CAMA_TABLE_MAINTAIN_ENTRIES", MaintainVariantTable },
+            { "CAMA_DEPENDENCY_MAINTAIN", Modules.MaintainDependency },
+            { "CARD_DEPENDENCY_READ", Modules.ReadDependency },
+            { "CSAP_MAT_BOM_READ", Modules.ReadBom },
+            { "CS_BOM_EXPL_MAT_V2_RFC", Modules.ExplodeBom },
+            { "MD_STOCK_REQUIREMENTS_LIST_API", Modules.StockRequirements },
+            { "BAPI_TRANSACTION_COMMIT", f => { } },
+            { "BAPI_PO_CREATE", Modules.CreatePurchaseOrder },
+            { "BAPI_HU_CREATE", Modules.CreateHandlingUnit },
+            { "BAPI_HU_PACK", Modules.PackHandlingUnit },
+            { "BAPI_HU_GETLIST", Modules.ListHandlingUnits },
+            { "BAPI_GOODSMVT_CREATE", Modules.PostGoodsMovement },
+            { "BAPI_ACC_ACTIVITY_ALLOC_POST", Modules.PostActivityAllocation },
         };
 
         public static bool Serves(string name)
@@ -72,25 +84,25 @@ namespace SAP.Middleware.Connector
             File.WriteAllText(FileOf(table), JsonConvert.SerializeObject(rows, Formatting.Indented));
         }
 
-        static string Get(Row row, string field)
+        internal static string Get(Row row, string field)
         {
             string value;
             return row.TryGetValue(field, out value) ? value : "";
         }
 
-        static string NextNumber(List<Row> rows, string field, long first)
+        internal static string NextNumber(List<Row> rows, string field, long first)
         {
             long last = rows.Select(r => { long n; return long.TryParse(Get(r, field), out n) ? n : 0; })
                 .DefaultIfEmpty(0).Max();
             return Math.Max(last + 1, first).ToString(CultureInfo.InvariantCulture);
         }
 
-        static IEnumerable<RfcStructure> Lines(RfcFunction function, string table)
+        internal static IEnumerable<RfcStructure> Lines(RfcFunction function, string table)
         {
             return ((RfcTable)function.GetTable(table)).Lines;
         }
 
-        static void AddLine(RfcFunction function, string table, params string[] fieldsAndValues)
+        internal static void AddLine(RfcFunction function, string table, params string[] fieldsAndValues)
         {
             IRfcTable lines = function.GetTable(table);
             lines.Append();
@@ -98,7 +110,7 @@ namespace SAP.Middleware.Connector
                 lines.SetValue(fieldsAndValues[i], fieldsAndValues[i + 1]);
         }
 
-        static RfcAbapBaseException AbapException(string key, string message)
+        internal static RfcAbapBaseException AbapException(string key, string message)
         {
             return new RfcAbapBaseException(key, message);
         }

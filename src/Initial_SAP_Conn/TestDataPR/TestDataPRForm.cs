@@ -300,6 +300,7 @@ namespace SAP_NET_App.TestDataPR
 		{
 			BackgroundWorker worker = sender as BackgroundWorker;
 			DatabaseDownloads.PartRequest pr = new DatabaseDownloads.PartRequest(worker);
+			dt = processData(pr.GetPartRequestAll(null, destinationConfigName, 100));
             
             e.Result =  "Part request completed!";
 		}
@@ -512,13 +513,14 @@ namespace SAP_NET_App.TestDataPR
 						{
 							if (prRow["MATNR"].ToString().Equals(dr["MATNR"].ToString()) )	{
 						   		
-								if (prRow["POSNR"].ToString().Equals(dr["POSNR"].ToString().TrimStart('0'))) {
+								if (prRow["POSNR"].ToString().TrimStart('0').Equals(dr["POSNR"].ToString().TrimStart('0'))) {
 									if (prRow["STOCKTYPE"].ToString().Equals("SO Stock")) {
 							   		
 										DataRow nR = dt.NewRow();
 								   		nR = dr;
 								   		nR["SR"] = prRow["SR"];
 								   		nR["MENGE"] = prRow["MENGE"];
+								   		nR["POSNR"] = prRow["POSNR"];
 								   		nR["STOCKTYPE"] = "SO Stock";
 								   		
 								   		salesRows.Add(nR);
