@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -76,6 +77,89 @@ namespace SAP_NET_App.Tests
             var orders = Sap.Output("VBAK");
             Assert.Equal(new[] { "0498000071", "0498000108", "0498000112" }, orders.Select(o => (string)o["VBELN"]));
             Assert.Equal("PO-CLINIC-108", (string)orders[1]["BSTNK"]);
+        }
+
+        [Fact]
+        public void AllItemsTogetherEachWriteTheirFiles()
+        {
+            Sap.Reset();
+            var form = new DatabaseDownloadForm();
+            var list = Sap.Field<CheckedListBox>(form, "checkedListBoxScope");
+            for (int i = 0; i < list.Items.Count; i++)
+                list.SetItemChecked(i, true);
+            Sap.Click(form, "buttonDownloadAll_Click");
+            Sap.WaitFor(() => form.allLables.Count == 82 && form.allLables.Where((l, i) => i % 2 == 1).All(l => l.Text == "Done!"), 300);
+            Assert.Equal(41, list.Items.Count);
+            foreach (var file in new[] { "VBAK", "MD04_0498000071_545V", "CUSTOMER_CONFIGS", "ORDER_CONFIGS", "USERNAME", "MRPShippingData", "KMAT_CHARACTERISTICS", "DEPENDENCIES" })
+                Assert.True(Sap.Output(file).Count > 0, file + " has no rows");
+        }
+
+        [Fact]
+        public void CheckedItemsAreCheckedAgainAtTheNextStart()
+        {
+            Sap.Reset();
+            var first = new DatabaseDownloadForm();
+            var list = Sap.Field<CheckedListBox>(first, "checkedListBoxScope");
+            list.SetItemChecked(1, true);
+            list.SetItemChecked(4, true);
+            Sap.Call(first, "DatabaseDownloads_FormClosed", null, null);
+
+            var next = new DatabaseDownloadForm();
+            Sap.Click(next, "DatabaseDownloads_Load");
+            Assert.Equal(new[] { 1, 4 }, Sap.Field<CheckedListBox>(next, "checkedListBoxScope").CheckedIndices.Cast<int>());
+            Sap.Call(next, "DatabaseDownloads_FormClosed", null, null);
+        }
+
+        // Last Update names the items whose file exists, and only those
+        [Fact]
+        public void LastUpdateListsTheDownloadedItems()
+        {
+            Sap.Reset();
+            var form = Download("Sales Orders (VBAK)", "Projects (PROJ)");
+            Sap.Click(form, "buttonCheckLastUpdate_Click");
+            var lines = Sap.Field<ListBox>(form, "listBoxConsole").Items.Cast<string>().Where(l => l.Contains("Last updated")).ToList();
+            string today = System.DateTime.Now.ToString("dd-MM-yyyy");
+            Assert.Equal(new[] { "Sales Orders (VBAK) (Last updated:" + today + ")", "Projects (PROJ) (Last updated:" + today + ")" }, lines);
+        }
+
+        [Fact]
+        public void CreateAddsTheItemThatReloadListShowsAndWritesTheClass()
+        {
+            Sap.Reset();
+            var form = new DatabaseDownloadForm();
+            Sap.Field<TextBox>(form, "textBoxDownloadItemDescription").Text = "Vendors (LFA1)";
+            Sap.Field<TextBox>(form, "textBoxDownloadItemFilename").Text = "LFA1";
+            Sap.Field<CheckBox>(form, "checkBoxRFCTemplate").Checked = true;
+            Sap.Field<TextBox>(form, "textBoxClassname").Text = "VendorsLFA1";
+            Sap.Click(form, "buttonCreateDownloadItem_Click");
+            Sap.Click(form, "buttonReloadList_Click");
+
+            var items = Sap.Field<CheckedListBox>(form, "checkedListBoxScope").Items.Cast<CustomListBoxItem>().ToList();
+            Assert.Equal(42, items.Count);
+            Assert.Equal("Vendors (LFA1)", items[0].Description);
+            Assert.Equal("LFA1", items[0].FileName);
+            Assert.Contains("class LFA1 : SAPConnectorInterface", File.ReadAllText("di/DatabaseDownloads/VendorsLFA1.cs"));
+        }
+
+        // Without the checkbox, or without a class name, Create writes no class; with no list yet it starts one
+        [Fact]
+        public void CreateWritesNoClassWithoutTheCheckboxAndStartsAMissingList()
+        {
+            Sap.Reset();
+            var form = new DatabaseDownloadForm();
+            File.Delete("di/DownloadItems.xml");
+            Sap.Field<TextBox>(form, "textBoxDownloadItemDescription").Text = "Vendors (LFA1)";
+            Sap.Field<TextBox>(form, "textBoxDownloadItemFilename").Text = "LFA1";
+            Sap.Field<TextBox>(form, "textBoxClassname").Text = "VendorsLFA1";
+            Sap.Click(form, "buttonCreateDownloadItem_Click");
+            Sap.Field<CheckBox>(form, "checkBoxRFCTemplate").Checked = true;
+            Sap.Field<TextBox>(form, "textBoxClassname").Text = "";
+            Sap.Click(form, "buttonCreateDownloadItem_Click");
+            Sap.Click(form, "buttonReloadList_Click");
+
+            Assert.Empty(Directory.GetFiles("di/DatabaseDownloads"));
+            var items = Sap.Field<CheckedListBox>(form, "checkedListBoxScope").Items.Cast<CustomListBoxItem>();
+            Assert.Equal(new[] { "Vendors (LFA1)", "Vendors (LFA1)" }, items.Select(i => i.Description));
         }
     }
 }

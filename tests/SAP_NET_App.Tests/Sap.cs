@@ -6,6 +6,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SAP_NET_App.Tests
 {
     // The tests' own SAP system: a fresh copy of the stand-in's sample data, and the program's
@@ -19,6 +21,9 @@ namespace SAP_NET_App.Tests
             Environment.CurrentDirectory = Dir;
             foreach (string folder in new[] { "sapdata", "out" })
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            if (Directory.Exists("di")) Directory.Delete("di", true);
+            Directory.CreateDirectory("di/DatabaseDownloads");
+            File.Copy("di_sample/DownloadItems.xml", "di/DownloadItems.xml");
             Directory.CreateDirectory("sapdata");
             foreach (string file in Directory.GetFiles("sapdata_sample"))
                 File.Copy(file, Path.Combine("sapdata", Path.GetFileName(file)));
@@ -54,6 +59,35 @@ namespace SAP_NET_App.Tests
         public static void Click(object form, string handler)
         {
             Call(form, handler, null, EventArgs.Empty);
+        }
+
+        // Runs the action and answers the message box it shows with the button; returns the message
+        public static string Answer(string button, Action action)
+        {
+            string text = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                if (box == null) return;
+                timer.Stop();
+                text = string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+                All(box).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+            };
+            timer.Start();
+            action();
+            timer.Stop();
+            return text;
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control d in All(c)) yield return d;
+            }
         }
 
         // Pumps the form's messages until the condition holds
