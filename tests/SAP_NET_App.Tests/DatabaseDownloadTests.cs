@@ -103,6 +103,8 @@ namespace SAP_NET_App.Tests
             list.SetItemChecked(1, true);
             list.SetItemChecked(4, true);
             Sap.Call(first, "DatabaseDownloads_FormClosed", null, null);
+            var settings = typeof(DatabaseDownloadForm).Assembly.GetType("SAP_NET_App.Properties.Settings");
+            ((System.Configuration.ApplicationSettingsBase)settings.GetProperty("Default").GetValue(null)).Reload();
 
             var next = new DatabaseDownloadForm();
             Sap.Click(next, "DatabaseDownloads_Load");
