@@ -126,16 +126,17 @@ namespace SAP.Middleware.Connector
         {
             string material = f.GetString("MATNR"), plant = f.GetString("WERKS");
             var elements = new List<Tuple<string, string, string, string, decimal>>();
+            List<Row> scheduleLines = Rows("VBEP"), deliveryDates = Rows("EKET");
             foreach (Row r in Rows("VBAP").Where(r => Get(r, "MATNR") == material && Get(r, "WERKS") == plant))
             {
-                Row line = Rows("VBEP").FirstOrDefault(l => Get(l, "VBELN") == Get(r, "VBELN") && Same(Get(l, "POSNR"), Get(r, "POSNR"))) ?? new Row();
+                Row line = scheduleLines.FirstOrDefault(l => Get(l, "VBELN") == Get(r, "VBELN") && Same(Get(l, "POSNR"), Get(r, "POSNR"))) ?? new Row();
                 elements.Add(Tuple.Create(Get(line, "EDATU"), "VC", "Order", Get(r, "VBELN") + "/" + Get(r, "POSNR"), -Number(Get(r, "KWMENG"))));
             }
             foreach (Row r in Rows("PLAF").Where(r => Get(r, "MATNR") == material && Get(r, "PLWRK") == plant))
                 elements.Add(Tuple.Create(Get(r, "PEDTR"), "PA", "PldOrd", Get(r, "PLNUM"), Number(Get(r, "GSMNG"))));
             foreach (Row r in Rows("EKPO").Where(r => Get(r, "MATNR") == material && Get(r, "WERKS") == plant))
             {
-                Row line = Rows("EKET").FirstOrDefault(l => Get(l, "EBELN") == Get(r, "EBELN") && Same(Get(l, "EBELP"), Get(r, "EBELP"))) ?? new Row();
+                Row line = deliveryDates.FirstOrDefault(l => Get(l, "EBELN") == Get(r, "EBELN") && Same(Get(l, "EBELP"), Get(r, "EBELP"))) ?? new Row();
                 elements.Add(Tuple.Create(Get(line, "EINDT"), "BE", "PO item", Get(r, "EBELN") + "/" + Get(r, "EBELP"), Number(Get(r, "MENGE"))));
             }
 
