@@ -73,17 +73,17 @@ namespace SAP.Middleware.Connector
 
         // BOMs: MAST links a material, plant and usage to a BOM (STLNR), whose items stand in STPO
 
-        static IEnumerable<Row> BomItems(string material, string plant, string usage)
+        static IEnumerable<Row> BomItems(List<Row> mast, List<Row> stpo, string material, string plant, string usage)
         {
-            Row link = Rows("MAST").FirstOrDefault(r => Get(r, "MATNR") == material && Get(r, "WERKS") == plant && Get(r, "STLAN") == usage);
+            Row link = mast.FirstOrDefault(r => Get(r, "MATNR") == material && Get(r, "WERKS") == plant && Get(r, "STLAN") == usage);
             return link == null ? Enumerable.Empty<Row>()
-                : Rows("STPO").Where(r => Get(r, "STLNR") == Get(link, "STLNR")).OrderBy(r => Number(Get(r, "POSNR")));
+                : stpo.Where(r => Get(r, "STLNR") == Get(link, "STLNR")).OrderBy(r => Number(Get(r, "POSNR")));
         }
 
         public static void ReadBom(RfcFunction f)
         {
             List<Row> cukb = Rows("CUKB");
-            foreach (Row item in BomItems(f.GetString("MATERIAL"), f.GetString("PLANT"), f.GetString("BOM_USAGE")))
+            foreach (Row item in BomItems(Rows("MAST"), Rows("STPO"), f.GetString("MATERIAL"), f.GetString("PLANT"), f.GetString("BOM_USAGE")))
             {
                 AddLine(f, "T_STPO", "ITEM_NO", Get(item, "POSNR"), "ITEM_CATEG", Get(item, "POSTP"), "COMPONENT", Get(item, "IDNRK"),
                     "COMP_QTY", Get(item, "MENGE"), "COMP_UNIT", Get(item, "MEINS"));
@@ -102,13 +102,13 @@ namespace SAP.Middleware.Connector
             string plant = f.GetString("WERKS"), usage = f.GetString("STLAN");
             bool allLevels = f.GetString("MEHRS") != "";
             decimal quantity = f.GetString("EMENG") == "" ? 1 : Number(f.GetString("EMENG"));
-            List<Row> texts = Rows("MAKT");
+            List<Row> texts = Rows("MAKT"), mast = Rows("MAST"), stpo = Rows("STPO");
             var stack = new Stack<Tuple<string, decimal, int>>();
             stack.Push(Tuple.Create(f.GetString("MTNRV"), quantity, 1));
             while (stack.Count > 0)
             {
                 var parent = stack.Pop();
-                foreach (Row item in BomItems(parent.Item1, plant, usage).Reverse())
+                foreach (Row item in BomItems(mast, stpo, parent.Item1, plant, usage).Reverse())
                 {
                     decimal itemQuantity = parent.Item2 * Number(Get(item, "MENGE"));
                     Row text = texts.FirstOrDefault(t => Get(t, "MATNR") == Get(item, "IDNRK")) ?? new Row();
