@@ -33,7 +33,7 @@ namespace SAP_NET_App
             int rowCount = 0;
 
             //clear datatable before every download
-            dt.Clear();
+            dt.Reset();
 
             //create columns
             dt.Columns.Add("RBUKRS");
@@ -133,7 +133,7 @@ namespace SAP_NET_App
 
                     //set initial value for each number of rows ODATA for progresbar logic
                     int odataCount = data.Count;
-                    decimal odataIncrementSize = pbSections / (decimal)odataCount;
+                    decimal odataIncrementSize = odataCount > 0 ? pbSections / (decimal)odataCount : 0;
                     decimal pbIncrement = odataIncrementSize;
 
                     foreach (IRfcStructure row in data)

@@ -27,7 +27,7 @@ namespace SAP_NET_App
         {
             int i = 0;
 
-            dtS.Clear();
+            dtS.Reset();
             List<string> rowM = new List<string>();
             dtS.Columns.Add("VENUM");
             dtS.Columns.Add("EXTID");
@@ -186,7 +186,7 @@ namespace SAP_NET_App
         {            
             int i = 0;
 
-            dt2.Clear();
+            dt2.Reset();
             dt2.Columns.Add("VENUM");
             dt2.Columns.Add("EXIDV");
             dt2.Columns.Add("VSTEL");
@@ -258,7 +258,7 @@ namespace SAP_NET_App
         {
             int i = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("VENUM");
             dt.Columns.Add("VEPOS");
             dt.Columns.Add("VBELN");

@@ -52,7 +52,7 @@ namespace SAP_NET_App
             DataTable ShipDataTable = JsonConvert.DeserializeObject<DataTable>(File.ReadAllText(path + "MRPShippingData.json"));
 
             int numberOfRows = ShipDataTable.Rows.Count;
-            decimal d = 100 / (decimal)numberOfRows; // Give percentage per row for pb
+            decimal d = numberOfRows > 0 ? 100 / (decimal)numberOfRows : 0; // Give percentage per row for pb
 
             decimal pbPos = d;
 
@@ -219,7 +219,7 @@ namespace SAP_NET_App
                     IRfcTable results = bapiQuery.GetTable("DATA");
                     int rowCount = results.Count;
 
-                    decimal d = (decimal)pbSections / rowCount;
+                    decimal d = rowCount > 0 ? (decimal)pbSections / rowCount : 0;
                     decimal dd = d;
 
                     foreach (IRfcStructure row in results)
@@ -242,9 +242,9 @@ namespace SAP_NET_App
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                throw new Exception("Read MDKP error: " + ex.Message);
             }
             return dt;
         }
@@ -290,7 +290,7 @@ namespace SAP_NET_App
                     readTable.Invoke(rfcDestination);
 
                     IRfcTable data = readTable.GetTable("DATA");
-                    decimal step = (decimal)pbSections / data.Count;
+                    decimal step = data.Count > 0 ? (decimal)pbSections / data.Count : 0;
                     decimal progress = step;
 
                     foreach (IRfcStructure entry in data)
@@ -369,7 +369,7 @@ namespace SAP_NET_App
                     IRfcTable results = bapiQuery.GetTable("DATA");
                     int rowCount = results.Count;
 
-                    decimal d = (decimal)pbSections / rowCount;
+                    decimal d = rowCount > 0 ? (decimal)pbSections / rowCount : 0;
                     decimal dd = d;
 
                     foreach (IRfcStructure row in results)
@@ -394,9 +394,9 @@ namespace SAP_NET_App
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                throw new Exception("Read MDTB (collective) error: " + ex.Message);
             }
 
             return data;
@@ -459,7 +459,7 @@ namespace SAP_NET_App
                     IRfcTable results = bapiQuery.GetTable("DATA");
                     int rowCount = results.Count;
 
-                    decimal d = (decimal)pbSections / rowCount;
+                    decimal d = rowCount > 0 ? (decimal)pbSections / rowCount : 0;
                     decimal dd = d;
 
                     foreach (IRfcStructure row in results)
@@ -487,8 +487,9 @@ namespace SAP_NET_App
                     json.serialize(dt, "MDTB_Ind");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception("Read MDTB (individual) error: " + ex.Message);
             }
 
             return dt;

@@ -27,7 +27,7 @@ namespace SAP_NET_App
         {
             int i = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("MATNR");
             dt.Columns.Add("WERKS");
             dt.Columns.Add("STLAN");
@@ -95,7 +95,7 @@ namespace SAP_NET_App
         {
             int i = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("MATNR");
             dt.Columns.Add("WERKS");
             dt.Columns.Add("STLAN");

@@ -22,7 +22,7 @@ namespace SAP_NET_App
         {
             int i = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("MATNR");
             dt.Columns.Add("MAKTX");            
 
@@ -70,6 +70,7 @@ namespace SAP_NET_App
                         workRow["MATNR"] = rowArray[0].ToString().Trim();
                         workRow["MAKTX"] = rowArray[1].ToString();                        
                         dt.Rows.Add(workRow);                        
+                        i++;
                         bw.ReportProgress(Convert.ToInt32(y));
                         y = y + x;
                     }

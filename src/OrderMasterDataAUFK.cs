@@ -32,7 +32,7 @@ namespace SAP_NET_App
         {
             int count = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("AUFNR");    // Columns to fill
             dt.Columns.Add("AUART");    // Order type
             dt.Columns.Add("KDAUF");    // Sales order
@@ -76,7 +76,7 @@ namespace SAP_NET_App
                     IRfcTable results = bapiQuery.GetTable("DATA");
                     int rowCount = results.Count;
 
-                    decimal d = (decimal)pbSections / rowCount;
+                    decimal d = rowCount > 0 ? (decimal)pbSections / rowCount : 0;
                     decimal dd = d;
 
                     foreach (IRfcStructure row in results)

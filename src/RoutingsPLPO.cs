@@ -34,7 +34,7 @@ namespace SAP_NET_App
         public void loadPLPO(CustomProgressBar pb, int pbSections)
         {
             int table_count = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("PLNTY");
             dt.Columns.Add("PLNNR");
             dt.Columns.Add("PLNKN");
@@ -79,7 +79,7 @@ namespace SAP_NET_App
 
                     IRfcTable dtin = rfm.GetTable("DATA");
                     int t = dtin.Count;
-                    decimal prs = pbSections / (decimal)t;
+                    decimal prs = t > 0 ? pbSections / (decimal)t : 0;
                     decimal pcount = prs;
                     foreach (IRfcStructure iRfcStructure in dtin)
                     {
@@ -110,7 +110,7 @@ namespace SAP_NET_App
         public void loadPLKO(CustomProgressBar pb, int pbSections)
         {
             int table_count = 0;
-            dt1.Clear();
+            dt1.Reset();
             dt1.Columns.Add("PLNTY");
             dt1.Columns.Add("PLNNR");
             dt1.Columns.Add("PLNAL");
@@ -161,7 +161,7 @@ namespace SAP_NET_App
 
                     IRfcTable dtin = rfm.GetTable("DATA");
                     int t = dtin.Count;
-                    decimal prs = pbSections / (decimal)t;
+                    decimal prs = t > 0 ? pbSections / (decimal)t : 0;
                     decimal pcount = prs;
                     foreach (IRfcStructure iRfcStructure in dtin)
                     {
@@ -194,7 +194,7 @@ namespace SAP_NET_App
         public void loadMAPL(CustomProgressBar pb, int pbSections)
         {
             int table_count = 0;
-            dt2.Clear();
+            dt2.Reset();
             dt2.Columns.Add("MATNR");
             dt2.Columns.Add("WERKS");
             dt2.Columns.Add("PLNTY");
@@ -245,7 +245,7 @@ namespace SAP_NET_App
 
                     IRfcTable dtin = rfm.GetTable("DATA");
                     int t = dtin.Count;
-                    decimal prs = pbSections / (decimal)t;
+                    decimal prs = t > 0 ? pbSections / (decimal)t : 0;
                     decimal pcount = prs;
                     foreach (IRfcStructure iRfcStructure in dtin)
                     {

@@ -26,7 +26,7 @@ namespace SAP_NET_App
         public int GetSalesOrderItems(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int table_count = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("KMPMG");
             dt.Columns.Add("MATNR");
             dt.Columns.Add("MEINS");
@@ -86,7 +86,7 @@ namespace SAP_NET_App
 
                     IRfcTable dtin = rfm.GetTable("DATA");
                     int t = dtin.Count;
-                    decimal prs = pbSections / (decimal)t;
+                    decimal prs = t > 0 ? pbSections / (decimal)t : 0;
                     decimal pcount = prs;
                     foreach (IRfcStructure iRfcStructure in dtin)
                     {

@@ -29,7 +29,7 @@ namespace SAP_NET_App
         public void GetSalesOrders(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int table_count = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("VBELN");
             dt.Columns.Add("VKORG");
             dt.Columns.Add("AUDAT");
@@ -74,7 +74,7 @@ namespace SAP_NET_App
 
                     IRfcTable dtin = rfm.GetTable("DATA");
                     int t = dtin.Count;
-                    decimal prs = pbSections / (decimal)t;
+                    decimal prs = t > 0 ? pbSections / (decimal)t : 0;
                     decimal pcount = prs;
                     foreach (IRfcStructure iRfcStructure in dtin)
                     {
@@ -109,7 +109,7 @@ namespace SAP_NET_App
             List<string> list = new List<string>();
             list.Clear();
             int table_count = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("VBELN");
             dt.Columns.Add("VKORG");
             dt.Columns.Add("AUDAT");
@@ -154,7 +154,7 @@ namespace SAP_NET_App
 
                     IRfcTable dtin = rfm.GetTable("DATA");
                     int t = dtin.Count;
-                    decimal prs = pbSections / (decimal)t;
+                    decimal prs = t > 0 ? pbSections / (decimal)t : 0;
                     decimal pcount = prs;
                     foreach (IRfcStructure iRfcStructure in dtin)
                     {
@@ -182,7 +182,7 @@ namespace SAP_NET_App
         {
             List<string> list = new List<string>();
             list.Clear();
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("VBELN");
             try
             {

@@ -84,7 +84,7 @@ namespace SAP_NET_App
 
         private void dataGridView1_CellClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex == this.dataGridView1.Columns["update_column"].Index)
+            if (e.ColumnIndex == this.dataGridView1.Columns["update_column"].Index && e.RowIndex >= 0 && dataGridView1.Rows[e.RowIndex].DataBoundItem != null)
             {
                 DataRow row = ((DataRowView)(dataGridView1.Rows[e.RowIndex].DataBoundItem)).Row;
                 OrderBOMQty item = new OrderBOMQty();
@@ -235,6 +235,11 @@ namespace SAP_NET_App
         {
             String[] tables = textBoxPO_MaterialList.Text.Split('\n');
             string EO_Number = textBoxECO_Number.Text;
+            if (comboBoxWorkPackageDep.SelectedItem == null)
+            {
+                MessageBox.Show("Work Package not selected!");
+                return;
+            }
             string WorkPackage = comboBoxWorkPackageDep.SelectedItem.ToString();
             //1. Load and check Selection Procedures
             DataTable MainDepResults = new DataTable();

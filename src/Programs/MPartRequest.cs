@@ -23,7 +23,7 @@ namespace SAP_NET_App
         public Int32 GetPartRequest(CustomProgressBar pb, String destinationName, Int32 pbSections)
         {
             Int32 x = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("ARKTX");
             dt.Columns.Add("DEFECT");
             dt.Columns.Add("EBELN");

@@ -21,7 +21,7 @@ namespace SAP_NET_App
         public Int32 GetMaterialMaster(CustomProgressBar pb, String destinationName, Int32 pbSections, String plant)
         {
             Int32 x = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("MATNR");
             dt.Columns.Add("WERKS");
             dt.Columns.Add("PSTAT");

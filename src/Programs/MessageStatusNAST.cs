@@ -23,7 +23,7 @@ namespace SAP_NET_App
         public void loadMessages(CustomProgressBar pb, Int32 pbSections)
         {
             Int32 x = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("KAPPL");
             dt.Columns.Add("OBJKY");
             dt.Columns.Add("KSCHL");

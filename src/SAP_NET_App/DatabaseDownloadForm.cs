@@ -72,15 +72,15 @@ namespace SAP_NET_App
             allLables.Add(labelDone);
             InitProgressControls(labelStart, labelDone, pb);
             allCustomProgressBars.Add(pb);
+            pbx += 60;
+            lsx += 60;
+            ldx += 60;
             BackgroundWorker bw = new BackgroundWorker();
             bw.WorkerReportsProgress = true;
             bw.DoWork += new DoWorkEventHandler(
             delegate (object o, DoWorkEventArgs args)
             {
                 string b = o.ToString();
-                pbx += 60;
-                lsx += 60;
-                ldx += 60;
                 callClass(di, bw, pb);
             });
             bw.ProgressChanged += new ProgressChangedEventHandler(
@@ -91,7 +91,7 @@ namespace SAP_NET_App
             bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(
             delegate (object o, RunWorkerCompletedEventArgs args)
             {
-                SetLabel(labelDone, "Done!");
+                SetLabel(labelDone, args.Error == null ? "Done!" : args.Error.Message);
             });
             bw.RunWorkerAsync();
         }

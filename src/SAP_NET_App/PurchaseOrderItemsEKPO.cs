@@ -22,7 +22,7 @@ namespace SAP_NET_App
         public int GetPurchaseOrderItems(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int index = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("EBELN");
             dt.Columns.Add("EBELP");
             dt.Columns.Add("LOEKZ");
@@ -83,7 +83,7 @@ namespace SAP_NET_App
 
                     IRfcTable targetTable = oFunction.GetTable("DATA");
                     int iTotalItems = targetTable.Count;
-                    decimal fraction = (decimal)pbSections / iTotalItems;
+                    decimal fraction = iTotalItems > 0 ? (decimal)pbSections / iTotalItems : 0;
                     decimal temp = fraction;
 
                     foreach (IRfcStructure row in targetTable)
@@ -122,7 +122,7 @@ namespace SAP_NET_App
         public int GetPurchaseOrderAccountAssignment(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int index = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("EBELN");
             dt.Columns.Add("EBELP");
             dt.Columns.Add("LOEKZ");

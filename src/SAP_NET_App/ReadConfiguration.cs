@@ -29,7 +29,7 @@ namespace SAP_NET_App
 
             customerConfigs = LoadCustomerConfigs(pb, destinationName);
             int iTotalConfigs = customerConfigs.Count;
-            decimal fraction = (decimal)pbSections / (decimal)iTotalConfigs;
+            decimal fraction = iTotalConfigs > 0 ? (decimal)pbSections / (decimal)iTotalConfigs : 0;
             decimal temp = fraction;
 
             for (int i = 0; i < customerConfigs.Count; i++)
@@ -94,7 +94,7 @@ namespace SAP_NET_App
                     oFunction.Invoke(rfcDestination);
 
                     IRfcTable targetTable = oFunction.GetTable("DATA");
-                    int percentageToShow = 100 / targetTable.Count;
+                    int percentageToShow = targetTable.Count > 0 ? 100 / targetTable.Count : 0;
 
                     foreach (IRfcStructure row in targetTable)
                     {
@@ -163,7 +163,7 @@ namespace SAP_NET_App
                     IRfcTable targetTable = oFunction.GetTable("STB");
                     DataTable dtTemp = GetDataTableFromRFCTable(targetTable);
                     int totalItems = targetTable.Count;
-                    decimal fraction = (decimal)100 / (decimal)totalItems;
+                    decimal fraction = totalItems > 0 ? (decimal)100 / (decimal)totalItems : 0;
                     decimal temp = fraction;
 
 

@@ -30,7 +30,7 @@ namespace SAP_NET_App
 
 
             int iTotalParts = dt.Rows.Count;
-            decimal fraction = (decimal)pbSections / (decimal)iTotalParts;
+            decimal fraction = iTotalParts > 0 ? (decimal)pbSections / (decimal)iTotalParts : 0;
             decimal temp = fraction;
 
             foreach (System.Data.DataRow row in dt.Rows)
@@ -55,7 +55,7 @@ namespace SAP_NET_App
         private void LoadDependencies(string destinationName)
         {
             int index = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("KNNAM");
 
             try

@@ -29,7 +29,7 @@ namespace SAP_NET_App
             List<string> orders = new List<string>();
             orders = LoadOrders(pb, destinationName, onlySalesOrder);
             int ordersLength = orders.Count;
-            decimal step = pbSections / (decimal)ordersLength;
+            decimal step = ordersLength > 0 ? pbSections / (decimal)ordersLength : 0;
             decimal val = step;
             for (int i = 0; i < orders.Count; i++)
             {
@@ -71,7 +71,7 @@ namespace SAP_NET_App
                     f.Invoke(this.rfcDestination);
                     //get result data
                     IRfcTable result = f.GetTable("DATA");
-                    int step = 100 / result.Count;
+                    int step = result.Count > 0 ? 100 / result.Count : 0;
                     foreach (IRfcStructure row in result)
                     {
                         this.dd.SetProgressBar(pb, step, step.ToString());
@@ -174,15 +174,17 @@ namespace SAP_NET_App
             catch (System.IndexOutOfRangeException ex)
             {
                 Debug.WriteLine("No Part Request for (1): " + salesOrder);
+                throw new Exception("Error when exporting MD04 for sales order " + salesOrder + ": " + ex.Message);
             }
             catch (RfcAbapBaseException ex)
             {
                 Debug.WriteLine("No Part Request for: " + salesOrder);
+                throw new Exception("Error when exporting MD04 for sales order " + salesOrder + ": " + ex.Message);
 
             }
             catch (Exception ex)
             {
-
+                throw new Exception("Error when exporting MD04 for sales order " + salesOrder + ": " + ex.Message);
             }
             return result;
         }

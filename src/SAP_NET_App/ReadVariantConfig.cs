@@ -27,7 +27,7 @@ namespace SAP_NET_App
             List<SAP_NET_App.DatabaseDownloads.CustomerConfig> vconfig = new List<SAP_NET_App.DatabaseDownloads.CustomerConfig>();
             vconfig = LoadCustomerConfigs(pb, destinationName);
             int ordersLength = vconfig.Count;
-            decimal step = pbSections / (decimal)ordersLength;
+            decimal step = ordersLength > 0 ? pbSections / (decimal)ordersLength : 0;
             decimal val = step;
             for (int i = 0; i < vconfig.Count; i++)
             {
@@ -130,7 +130,7 @@ namespace SAP_NET_App
                     f.Invoke(this.rfcDestination);
                     //get result data
                     IRfcTable result = f.GetTable("DATA");
-                    int step = 100 / result.Count;
+                    int step = result.Count > 0 ? 100 / result.Count : 0;
                     foreach (IRfcStructure row in result)
                     {
                         this.dd.SetProgressBar(pb, step, "hi");

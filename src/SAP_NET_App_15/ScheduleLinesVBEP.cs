@@ -25,7 +25,7 @@ namespace SAP_NET_App
         public int GetScheduleLines(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int rowsExported = 0;
-            dt.Clear();
+            dt.Reset();
 
             dt.Columns.Add("VBELN");
             dt.Columns.Add("POSNR");
@@ -66,7 +66,7 @@ namespace SAP_NET_App
 
                     int count = (int)table5.Count;
 
-                    decimal percentSegment = pbSections / (decimal)count;
+                    decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
                     foreach (IRfcStructure structure in table5)

@@ -26,7 +26,7 @@ namespace SAP_NET_App
         public int GetSalesStockToFile(string destinationName, int pbSections)
         {
             int rowsExported = 0;
-            dt.Clear();
+            dt.Reset();
 
             dt.Columns.Add("KALAB");
             dt.Columns.Add("LGORT");
@@ -72,7 +72,7 @@ namespace SAP_NET_App
 
                     int count = (int)table5.Count;
 
-                    decimal percentSegment = pbSections / (decimal)count;
+                    decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
                     foreach (IRfcStructure structure in table5)
@@ -108,7 +108,7 @@ namespace SAP_NET_App
         public DataTable GetSalesStock(string destinationName, string salesOrder)
         {
             int pbSections = 100;
-            dtSalesStock.Clear();
+            dtSalesStock.Reset();
 
             dtSalesStock.Columns.Add("SR", typeof(int));
             dtSalesStock.Columns.Add("MATNR");
@@ -163,7 +163,7 @@ namespace SAP_NET_App
 
                     int count = (int)table5.Count;
 
-                    decimal percentSegment = pbSections / (decimal)count;
+                    decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
                     foreach (IRfcStructure structure in table5)
@@ -197,7 +197,7 @@ namespace SAP_NET_App
         public DataTable GetPlantStock(CustomProgressBar pb, string destinationName)
         {
             int pbSections = 100;
-            dtPlantStock.Clear();
+            dtPlantStock.Reset();
 
             dtPlantStock.Columns.Add("MATNR");
             dtPlantStock.Columns.Add("LGORT");
@@ -236,7 +236,7 @@ namespace SAP_NET_App
 
                     int count = (int)table5.Count;
 
-                    decimal percentSegment = pbSections / (decimal)count;
+                    decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
                     foreach (IRfcStructure structure in table5)

@@ -24,7 +24,7 @@ namespace SAP_NET_App
         public int GetWBSElements(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int rowsExported = 0;
-            dt.Clear();
+            dt.Reset();
 
             dt.Columns.Add("PSPNR");
             dt.Columns.Add("POSID");
@@ -70,7 +70,7 @@ namespace SAP_NET_App
 
                     int count = (int)table5.Count;
 
-                    decimal percentSegment = pbSections / (decimal)count;
+                    decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
                     foreach (IRfcStructure structure in table5)

@@ -24,7 +24,7 @@ namespace SAP_NET_App
         public int GetMapping(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int rowsExported = 0;
-            dt.Clear();
+            dt.Reset();
 
             dt.Columns.Add("MATNR");
             dt.Columns.Add("PLANT_IND");
@@ -63,7 +63,7 @@ namespace SAP_NET_App
 
                     int count = (int)table2.Count;
 
-                    decimal percentSegment = pbSections / (decimal)count;
+                    decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
                     foreach (IRfcStructure structure in table2)

@@ -40,7 +40,7 @@ namespace SAP_NET_App
         public int GetUsersToRoles(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int numRowsRead = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("AGR_NAME");
             dt.Columns.Add("UNAME");
             dt.Columns.Add("FROM_DAT");
@@ -79,7 +79,7 @@ namespace SAP_NET_App
 
                     IRfcTable data = rfcfunc.GetTable("DATA");
                     int total = data.Count;
-                    decimal step = (decimal)pbSections / total;
+                    decimal step = total > 0 ? (decimal)pbSections / total : 0;
                     decimal progress = step;
 
                     foreach (IRfcStructure line in data)
@@ -114,7 +114,7 @@ namespace SAP_NET_App
         public int GetRolesToTcodes(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int numRowsRead = 0;
-            dt2.Clear();
+            dt2.Reset();
             dt2.Columns.Add("AGR_NAME");
             dt2.Columns.Add("LOW");
 
@@ -149,7 +149,7 @@ namespace SAP_NET_App
 
                     IRfcTable data = rfcfunc.GetTable("DATA");
                     int total = data.Count;
-                    decimal step = (decimal)pbSections / total;
+                    decimal step = total > 0 ? (decimal)pbSections / total : 0;
                     decimal progress = step;
 
                     foreach (IRfcStructure line in data)
@@ -188,7 +188,7 @@ namespace SAP_NET_App
             AGR_USERS = RemoveDuplicateRows(AGR_USERS, "UNAME");
 
             int numRowsRead = 0;
-            dtU.Clear();
+            dtU.Reset();
             dtU.Columns.Add("BNAME");
             dtU.Columns.Add("PERSNUMBER");
 
@@ -230,7 +230,7 @@ namespace SAP_NET_App
 
                     IRfcTable data = rfcfunc.GetTable("DATA");
                     int total = data.Count;
-                    decimal step = (decimal)pbSections / total;
+                    decimal step = total > 0 ? (decimal)pbSections / total : 0;
                     decimal progress = step;
 
                     foreach (IRfcStructure line in data)
@@ -289,7 +289,7 @@ namespace SAP_NET_App
             DataTable USERS = JsonConvert.DeserializeObject<DataTable>(File.ReadAllText(path + "USERS.json"));
 
             int numRowsRead = 0;
-            dtLU.Clear();
+            dtLU.Reset();
             dtLU.Columns.Add("PERSNUMBER");
             dtLU.Columns.Add("NAME_TEXT");
 
@@ -331,7 +331,7 @@ namespace SAP_NET_App
 
                     IRfcTable data = rfcfunc.GetTable("DATA");
                     int total = data.Count;
-                    decimal step = (decimal)pbSections / total;
+                    decimal step = total > 0 ? (decimal)pbSections / total : 0;
                     decimal progress = step;
 
                     foreach (IRfcStructure line in data)

@@ -28,7 +28,7 @@ namespace SAP_NET_App.DownloadClasses
         public int getChangeMaster(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int numRowsRead = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("AENNR");
             dt.Columns.Add("AENBE");
             dt.Columns.Add("AETXT");
@@ -79,7 +79,7 @@ namespace SAP_NET_App.DownloadClasses
 
                     IRfcTable data = rfcfunc.GetTable("DATA");
                     int total = data.Count;
-                    decimal step = (decimal)pbSections / total;
+                    decimal step = total > 0 ? (decimal)pbSections / total : 0;
                     decimal progress = step;
 
                     foreach (IRfcStructure line in data)
@@ -89,10 +89,10 @@ namespace SAP_NET_App.DownloadClasses
                         DataRow newRow = dt.NewRow();
                         newRow["AENNR"] = split[0].ToString().Trim();
                         newRow["AENBE"] = split[1].ToString().Trim();
-                        newRow["AETXT"] = split[2].ToString().Trim();
-                        newRow["ANNAM"] = split[3].ToString().Trim();
-                        newRow["DATUV"] = split[4].ToString().Trim();
-                        newRow["AEGRU"] = split[5].ToString().Trim();
+                        newRow["AETXT"] = string.Join(";", split, 2, split.Length - 5).Trim();
+                        newRow["ANNAM"] = split[split.Length - 3].ToString().Trim();
+                        newRow["DATUV"] = split[split.Length - 2].ToString().Trim();
+                        newRow["AEGRU"] = split[split.Length - 1].ToString().Trim();
                         dt.Rows.Add(newRow);
                         numRowsRead++;
 

@@ -35,7 +35,7 @@ namespace SAP_NET_App
         public int LoadConfigurationProfiles(CustomProgressBar pb, int pbSections)
         {
             int numRowsRead = 0;
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("OBJEK");
             dt.Columns.Add("KLART");
             dt.Columns.Add("KNOBJ");
@@ -83,7 +83,7 @@ namespace SAP_NET_App
 
                     IRfcTable data = rfcfunc.GetTable("DATA");
                     int total = data.Count;
-                    decimal step = (decimal)pbSections / total;
+                    decimal step = total > 0 ? (decimal)pbSections / total : 0;
                     decimal progress = step;
 
                     foreach (IRfcStructure line in data)

@@ -15,6 +15,7 @@ namespace SAP_NET_App.Tests
         static TestDataPRForm GetOrder()
         {
             var form = new TestDataPRForm();
+            form.Show();
             Sap.Click(form, "buttonGetOrder_Click");
             Sap.WaitForWorker(form, "bw_PartRequestThread");
             return form;

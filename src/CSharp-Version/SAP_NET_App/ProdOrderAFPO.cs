@@ -21,7 +21,7 @@ namespace SAP_NET_App {
         public Int32 GetProdOrders(CustomProgressBar pb, String destinationName, Int32 pbSections) {
             Int32 recordCount = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("AUFNR");
             dt.Columns.Add("PROJN");
             dt.Columns.Add("KDAUF");
@@ -71,7 +71,7 @@ namespace SAP_NET_App {
                     IRfcTable prod_orders = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = prod_orders.Count;
 
-                    Decimal step = (Decimal)pbSections / (Decimal)x;
+                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure prod_order in prod_orders) {

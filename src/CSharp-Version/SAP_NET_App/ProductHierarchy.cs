@@ -28,7 +28,7 @@ namespace SAP_NET_App {
         public void GetHierarchyBRF(CustomProgressBar pb, Int32 pbSections) {
             Int32 recordCount = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("MATNR");
             dt.Columns.Add("SALES_KMAT");
             dt.Columns.Add("MAIN_PART_NO");
@@ -86,7 +86,7 @@ namespace SAP_NET_App {
                     IRfcTable data = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = data.Count;
 
-                    Decimal step = (Decimal)pbSections / (Decimal)x;
+                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure row in data) {
@@ -123,7 +123,7 @@ namespace SAP_NET_App {
         public void GetNodeDetails(CustomProgressBar pb, Int32 pbSections) {
             Int32 recordCount = 0;
 
-            dt1.Clear();
+            dt1.Reset();
             dt1.Columns.Add("PH_NODE");
             dt1.Columns.Add("PH_NODE_DESC");
             dt1.Columns.Add("PH_LEVEL");
@@ -157,7 +157,7 @@ namespace SAP_NET_App {
                     IRfcTable data = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = data.Count;
 
-                    Decimal step = (Decimal)pbSections / (Decimal)x;
+                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure row in data) {

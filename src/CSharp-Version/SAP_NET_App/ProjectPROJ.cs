@@ -21,7 +21,7 @@ namespace SAP_NET_App {
         public Int32 GetProjects(CustomProgressBar pb, String destinationName, Int32 pbSections) {
             Int32 recordCount = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("PSPID_EDIT");
             dt.Columns.Add("POST1");
             
@@ -53,7 +53,7 @@ namespace SAP_NET_App {
                     IRfcTable projects = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = projects.Count;
 
-                    Decimal step = (Decimal)pbSections / (Decimal)x;
+                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure project in projects) {

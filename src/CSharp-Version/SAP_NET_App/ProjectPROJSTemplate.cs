@@ -23,7 +23,7 @@ namespace SAP_NET_App {
         public Int32 GetPsTemplateWBS(CustomProgressBar pb, String destinationName, Int32 pbSections) {
             Int32 recordCount = 0;
 
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("PSPNR");
             dt.Columns.Add("POST1");
             dt.Columns.Add("POSKI");
@@ -85,7 +85,7 @@ namespace SAP_NET_App {
                     IRfcTable projects = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = projects.Count;
 
-                    Decimal step = (Decimal)pbSections / (Decimal)x;
+                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure project in projects) {
@@ -126,7 +126,7 @@ namespace SAP_NET_App {
         public Int32 GetPsTemplateNetwork(CustomProgressBar pb, String destinationName, Int32 pbSections) {
             Int32 recordCount = 0;
 
-            dt1.Clear();
+            dt1.Reset();
             dt1.Columns.Add("VORNR");
             dt1.Columns.Add("LTXA1");
             dt1.Columns.Add("PSPNR");
@@ -163,7 +163,7 @@ namespace SAP_NET_App {
                     IRfcTable data = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = data.Count;
 
-                    Decimal step = (Decimal)pbSections / (Decimal)x;
+                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure network in data) {

@@ -288,7 +288,10 @@ namespace SAP_NET_App.TestDataPR
 
 		void bw_PartRequestThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			UpdateDataGrid(e.Result.ToString());
+			if (e.Error != null)
+				MessageBox.Show(e.Error.Message);
+			else
+				UpdateDataGrid(e.Result.ToString());
 			buttonGetOrder.Enabled = true;
 		}
 		
@@ -466,7 +469,10 @@ namespace SAP_NET_App.TestDataPR
 		//Stock & PR
 		void bw_GetStockThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			UpdateDataGrid(e.Result.ToString());
+			if (e.Error != null)
+				MessageBox.Show(e.Error.Message);
+			else
+				UpdateDataGrid(e.Result.ToString());
 			buttonCheckStock.Enabled = true;
 		}
 		
@@ -481,9 +487,9 @@ namespace SAP_NET_App.TestDataPR
 			DataTable dtSalesStock = new DataTable();
 			DataTable dtPlantStock = new DataTable();
             StockMSKA stockS = new StockMSKA(worker);
-			dtSalesStock = stockS.GetSalesStock(destinationConfigName, textBoxSalesOrder.Text);
+			dtSalesStock = stockS.GetSalesStock(destinationConfigName, e.Argument.ToString());
             
-            addStockData(dtSalesStock, dtPlantStock);
+            Invoke((MethodInvoker)delegate { addStockData(dtSalesStock, dtPlantStock); });
             
            	e.Result =  "Part request completed!";
 		}
@@ -550,19 +556,22 @@ namespace SAP_NET_App.TestDataPR
 		
 		void buttonCheckStock_Click(object sender, EventArgs e)
 		{
-			bw_GetStockThread.RunWorkerAsync();
+			bw_GetStockThread.RunWorkerAsync(textBoxSalesOrder.Text);
 			buttonCheckStock.Enabled = false;
 		}
 		
 		void buttonCheckHU_Click(object sender, EventArgs e)
 		{
-			bw_HandlingUnitsThread.RunWorkerAsync();
+			bw_HandlingUnitsThread.RunWorkerAsync(textBoxSalesOrder.Text);
 			buttonCheckHU.Enabled = false;
 		}
 		
 		void bw_HandlingUnitsThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			UpdateDataGrid(e.Result.ToString());
+			if (e.Error != null)
+				MessageBox.Show(e.Error.Message);
+			else
+				UpdateDataGrid(e.Result.ToString());
 			buttonCheckHU.Enabled = true;
 		}
 		
@@ -578,43 +587,46 @@ namespace SAP_NET_App.TestDataPR
 			
 			//assign handling units
 			HandlingUnits HU = new HandlingUnits(worker);
-			dt = HU.GetHandlingUnitBySalesOrder(destinationConfigName, textBoxSalesOrder.Text);
+			dt = HU.GetHandlingUnitBySalesOrder(destinationConfigName, e.Argument.ToString());
 			
-			foreach (DataRow prRow in this.dt.Rows)
+			Invoke((MethodInvoker)delegate
 			{
-				foreach(DataRow dr in dt.Rows)
+				foreach (DataRow prRow in this.dt.Rows)
 				{
+					foreach(DataRow dr in dt.Rows)
+					{
 					
-					if (prRow["MATNR"].ToString().Equals(dr["MATNR"].ToString()) ) {
+						if (prRow["MATNR"].ToString().Equals(dr["MATNR"].ToString()) ) {
 						
-				   		string salesOrderItem = dr["SONUM"].ToString().Substring(dr["SONUM"].ToString().Length - 5);
+					   		string salesOrderItem = dr["SONUM"].ToString().Substring(dr["SONUM"].ToString().Length - 5);
 				   		
-				   		if (prRow["POSNR"].ToString().Equals(salesOrderItem)){
+					   		if (prRow["POSNR"].ToString().Equals(salesOrderItem)){
 				   			
-				   			prRow["HU"] = dr["EXTID"].ToString().TrimStart('0');
-				   			prRow["EXIDV2"] = dr["EXIDV2"].ToString();
+					   			prRow["HU"] = dr["EXTID"].ToString().TrimStart('0');
+					   			prRow["EXIDV2"] = dr["EXIDV2"].ToString();
 				   			
-				   			if (dr["STATUS"].ToString() == "0020")
-							{
-								prRow["STATUS"] = "Stock @ non-HU";
-							}  
-							else if (dr["STATUS"].ToString() == "0030")
-							{
-								prRow["STATUS"] = "Stock @ HU";
-							}
-							else if (dr["STATUS"].ToString() == "0001")
-							{	
-								prRow["STATUS"] = "Planned";
-							}
-							else 
-							{
-								prRow["STATUS"] = dr["STATUS"].ToString();
-							}
+					   			if (dr["STATUS"].ToString() == "0020")
+								{
+									prRow["STATUS"] = "Stock @ non-HU";
+								}  
+								else if (dr["STATUS"].ToString() == "0030")
+								{
+									prRow["STATUS"] = "Stock @ HU";
+								}
+								else if (dr["STATUS"].ToString() == "0001")
+								{	
+									prRow["STATUS"] = "Planned";
+								}
+								else 
+								{
+									prRow["STATUS"] = dr["STATUS"].ToString();
+								}
 				   			
+							}
 						}
 					}
 				}
-            }
+			});
             
            	e.Result =  "Part request completed!";
 		}

@@ -30,7 +30,7 @@ namespace SAP_NET_App.DatabaseDownloads
         {
             int i = 0;
             //Create Column Names
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("ARKTX");
             dt.Columns.Add("CONTA");
             dt.Columns.Add("DCHECK");
@@ -181,8 +181,9 @@ namespace SAP_NET_App.DatabaseDownloads
                     json.serialize(dt, "ZPT_PART_REQT");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception("Get part request (ZPT_PART_REQT) error: " + ex.Message);
             }
             return i;
         }
@@ -192,7 +193,7 @@ namespace SAP_NET_App.DatabaseDownloads
         {
             int i = 0;
             //Create Column Names
-            dt.Clear();
+            dt.Reset();
             dt.Columns.Add("SR",typeof(int));
             dt.Columns.Add("MATNR");
             dt.Columns.Add("ARKTX");
@@ -279,8 +280,9 @@ namespace SAP_NET_App.DatabaseDownloads
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception("Get part requests (ZPT_PART_REQT) error: " + ex.Message);
             }
             bw.ReportProgress(0, "Part Request table done!");
             return dt;

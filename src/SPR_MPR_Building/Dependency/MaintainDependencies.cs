@@ -166,10 +166,12 @@ namespace SAP_NET_App.TestDataPR
             catch (RfcAbapBaseException e)
             {
                 Debug.WriteLine("RfcAbapBaseException: " + (e.InnerException ?? (Exception)e).ToString());
+                throw new Exception("Error when creating dependency " + name + ": " + e.Message);
             }
             catch (Exception e)
             {
                 Debug.WriteLine("Exception: " + e.Message);
+                throw new Exception("Error when creating dependency " + name + ": " + e.Message);
             }
         }
 

@@ -27,6 +27,7 @@ namespace SAP_NET_App.TestDataPR
 
         public DataTable loadDataSPR(string so, string[] allLines)
         {
+            mat.Clear();
             foreach(string x in allLines)
             {
                 string s = x.Replace("\r\n", "").Replace("\r", "").Replace("\n", "");
@@ -107,7 +108,7 @@ namespace SAP_NET_App.TestDataPR
                         item = item + 10;
                     }
                 }
-            } catch (Exception e) { }
+            } catch (Exception e) { throw new Exception("Error when reading the part requests: " + e.Message); }
 
             dt = createPO_BAPI(so);
 
@@ -116,6 +117,7 @@ namespace SAP_NET_App.TestDataPR
 
         public DataTable loadDataMPR(string so, string[] allLines)
         {
+            mat.Clear();
             foreach (string x in allLines)
             {
                 string s = x.Replace("\r\n", "").Replace("\r", "").Replace("\n", "");
@@ -197,7 +199,7 @@ namespace SAP_NET_App.TestDataPR
                     }
                 }
             }
-            catch (Exception e) { }
+            catch (Exception e) { throw new Exception("Error when reading the part requests: " + e.Message); }
 
             dt = createPO_BAPI(so);
 
@@ -276,14 +278,20 @@ namespace SAP_NET_App.TestDataPR
                         }
 
 
-                    createPO.Invoke(rfcDestination);
+                    RfcSessionManager.BeginContext(rfcDestination);
+                    try
+                    {
+                        createPO.Invoke(rfcDestination);
 
-                    commit.Invoke(rfcDestination);
+                        commit.Invoke(rfcDestination);
 
-                    IRfcTable result = createPO["RETURN"].GetTable();
-                    RfcSessionManager.EndContext(rfcDestination);
-
-                    resultT = GetDataTableFromRFCTable(result);
+                        IRfcTable result = createPO["RETURN"].GetTable();
+                        resultT = GetDataTableFromRFCTable(result);
+                    }
+                    finally
+                    {
+                        RfcSessionManager.EndContext(rfcDestination);
+                    }
                 }
             }
             catch (RfcCommunicationException e)
@@ -301,10 +309,12 @@ namespace SAP_NET_App.TestDataPR
             catch (RfcAbapBaseException e)
             {
                 Debug.WriteLine("RfcAbapBaseException: " + e.ErrorCode.ToString());
+                throw new Exception("Error when creating the purchase order: " + e.Message);
             }
             catch (Exception e)
             {
                 Debug.WriteLine("Exception: " + e.Message);
+                throw new Exception("Error when creating the purchase order: " + e.Message);
             }
 
             return resultT;

@@ -60,10 +60,12 @@ namespace SAP_NET_App.TestDataPR
             catch (RfcAbapBaseException e)
             {
                 Debug.WriteLine("RfcAbapBaseException: " + e.ErrorCode.ToString());
+                throw new Exception("Error when reading the material availability: " + e.Message);
             }
             catch (Exception e)
             {
                 Debug.WriteLine("Exception: " + e.Message);
+                throw new Exception("Error when reading the material availability: " + e.Message);
             }
 
             return result;

@@ -47,16 +47,21 @@ namespace SAP_NET_App.BOM_Changes
                         IRfcStructure newNode = T_STPO.Metadata.LineType.CreateStructure();
                         newNode.SetValue("ITEM_CATEG", "L");
                         newNode.SetValue("ITEM_NO", i.Item);
-                        newNode.SetValue("COMPONENT", "PT07701700");
+                        newNode.SetValue("COMPONENT", i.Material);
                         newNode.SetValue("ISSUE_LOC", "DASM");
                         T_STPO.Insert(newNode);
 
                     }
                     RfcSessionManager.BeginContext(rfcDestination);
-
-                    BOM_Update.Invoke(rfcDestination);
-                    RFC_COMMIT.Invoke(rfcDestination);
-                    RfcSessionManager.EndContext(rfcDestination);
+                    try
+                    {
+                        BOM_Update.Invoke(rfcDestination);
+                        RFC_COMMIT.Invoke(rfcDestination);
+                    }
+                    finally
+                    {
+                        RfcSessionManager.EndContext(rfcDestination);
+                    }
                 }
             }
             catch (RfcCommunicationException e)
@@ -74,10 +79,12 @@ namespace SAP_NET_App.BOM_Changes
             catch (RfcAbapBaseException e)
             {
                 Debug.WriteLine("RfcAbapBaseException: " + e.ErrorCode.ToString());
+                throw new Exception("Error when maintaining the BOM: " + e.Message);
             }
             catch (Exception e)
             {
                 Debug.WriteLine("Exception: " + e.Message);
+                throw new Exception("Error when maintaining the BOM: " + e.Message);
             }
             return (dt);
         }

@@ -34,11 +34,16 @@ namespace SAP_NET_App.TestDataPR
             items.SetValue("REC_WBS_EL", "K-00108-0010");
 
             RfcSessionManager.BeginContext(rfcDestination);
-            post.Invoke(rfcDestination);
-            bapiCommit.Invoke(rfcDestination);
-            string docNo = post.GetValue("DOC_NO").ToString();
-            RfcSessionManager.EndContext(rfcDestination);
-            return docNo;
+            try
+            {
+                post.Invoke(rfcDestination);
+                bapiCommit.Invoke(rfcDestination);
+                return post.GetValue("DOC_NO").ToString();
+            }
+            finally
+            {
+                RfcSessionManager.EndContext(rfcDestination);
+            }
         }
     }
 }

@@ -35,15 +35,21 @@ namespace SAP_NET_App.TestDataPR
                     headerproposal.SetValue("PACK_MAT", "PT_CRATE");
 
                     RfcSessionManager.BeginContext(rfcDestination);
-                    m.Invoke(rfcDestination);
-                    bapiCommit.Invoke(rfcDestination);
-                    IRfcStructure huHeader = m.GetStructure("HUHEADER");
-                    string HUID = huHeader.GetValue("HU_ID").ToString();
-                    string HUEXID = huHeader.GetValue("HU_EXID").ToString();
-                    RfcSessionManager.EndContext(rfcDestination);
+                    try
+                    {
+                        m.Invoke(rfcDestination);
+                        bapiCommit.Invoke(rfcDestination);
+                        IRfcStructure huHeader = m.GetStructure("HUHEADER");
+                        string HUID = huHeader.GetValue("HU_ID").ToString();
+                        string HUEXID = huHeader.GetValue("HU_EXID").ToString();
 
-                    rfcTableContent.Columns.Add("Test");
-                    rfcTableContent.Rows.Add(HUEXID);
+                        rfcTableContent.Columns.Add("Test");
+                        rfcTableContent.Rows.Add(HUEXID);
+                    }
+                    finally
+                    {
+                        RfcSessionManager.EndContext(rfcDestination);
+                    }
 
                 }
             }
@@ -66,6 +72,7 @@ namespace SAP_NET_App.TestDataPR
             catch (Exception ex)
             {
                 Debug.WriteLine("Exception: " + ex.Message);
+                throw new Exception("Error when creating the handling unit: " + ex.Message);
             }
             return rfcTableContent;
         }
@@ -125,12 +132,21 @@ namespace SAP_NET_App.TestDataPR
                         }
 
                         RfcSessionManager.BeginContext(rfcDestination);
-                        packHu.Invoke(rfcDestination);
-                        bapiCommit.Invoke(rfcDestination);
-                        IRfcTable functionRfcTable = packHu.GetTable("RETURN");
-                        RfcSessionManager.EndContext(rfcDestination);
+                        try
+                        {
+                            packHu.Invoke(rfcDestination);
+                            IRfcTable functionRfcTable = packHu.GetTable("RETURN");
+                            foreach (IRfcStructure message in functionRfcTable)
+                                if (message.GetString("TYPE") == "E" || message.GetString("TYPE") == "A")
+                                    throw new Exception(message.GetString("MESSAGE"));
+                            bapiCommit.Invoke(rfcDestination);
 
-                        rfcTableContent = GetDataTableFromRFCTable(functionRfcTable);
+                            rfcTableContent = GetDataTableFromRFCTable(functionRfcTable);
+                        }
+                        finally
+                        {
+                            RfcSessionManager.EndContext(rfcDestination);
+                        }
                         HUID = hu;
                         Debug.WriteLine(hu + " - " + packingList[i].Material + "/" + packingList[i].Menge);
                     }
@@ -155,6 +171,7 @@ namespace SAP_NET_App.TestDataPR
             catch (Exception ex)
             {
                 Debug.WriteLine("Exception: " + ex.Message);
+                throw new Exception("Error when packing the handling unit: " + ex.Message);
             }
             return HUID;
         }
@@ -205,11 +222,17 @@ namespace SAP_NET_App.TestDataPR
                     huPackOperation.Insert(huPackOperationContent);
                     
                     RfcSessionManager.BeginContext(rfcDestination);
-                    moveStockHu.Invoke(rfcDestination);
-                    bapiCommitMove.Invoke(rfcDestination);
-                    IRfcStructure huHeader = moveStockHu.GetStructure("GOODSMVT_HEADRET");
-                    material_doc = huHeader.GetValue("MAT_DOC").ToString();
-                    RfcSessionManager.EndContext(rfcDestination);
+                    try
+                    {
+                        moveStockHu.Invoke(rfcDestination);
+                        bapiCommitMove.Invoke(rfcDestination);
+                        IRfcStructure huHeader = moveStockHu.GetStructure("GOODSMVT_HEADRET");
+                        material_doc = huHeader.GetValue("MAT_DOC").ToString();
+                    }
+                    finally
+                    {
+                        RfcSessionManager.EndContext(rfcDestination);
+                    }
 
                 }
             }
@@ -300,6 +323,7 @@ namespace SAP_NET_App.TestDataPR
                                 item1.SetValue("S_ORD_ITEM", item.SalesOrderItem);
                             }
                             item1.SetValue("ENTRY_QNT", item.Menge);
+                            item1.SetValue("MOVE_STLOC", "HUTR");
 
                             itemList.Insert(item1);
                         }
@@ -309,11 +333,17 @@ namespace SAP_NET_App.TestDataPR
                         huPackOperation.Insert(huPackOperationContent);
 
                         RfcSessionManager.BeginContext(rfcDestination);
-                        moveStockHu.Invoke(rfcDestination);
-                        bapiCommitMove.Invoke(rfcDestination);
-                        IRfcStructure huHeader = moveStockHu.GetStructure("GOODSMVT_HEADRET");
-                        material_doc = huHeader.GetValue("MAT_DOC").ToString();
-                        RfcSessionManager.EndContext(rfcDestination);
+                        try
+                        {
+                            moveStockHu.Invoke(rfcDestination);
+                            bapiCommitMove.Invoke(rfcDestination);
+                            IRfcStructure huHeader = moveStockHu.GetStructure("GOODSMVT_HEADRET");
+                            material_doc = huHeader.GetValue("MAT_DOC").ToString();
+                        }
+                        finally
+                        {
+                            RfcSessionManager.EndContext(rfcDestination);
+                        }
 
                     }
                 }
@@ -380,10 +410,12 @@ namespace SAP_NET_App.TestDataPR
             catch (RfcAbapBaseException rfcbaseex)
             {
                 Debug.WriteLine("RfcAbapBaseException: " + rfcbaseex.ErrorCode.ToString());
+                throw new Exception("Error when reading the handling unit: " + rfcbaseex.Message);
             }
             catch (Exception ex)
             {
                 Debug.WriteLine("Exception: " + ex.Message);
+                throw new Exception("Error when reading the handling unit: " + ex.Message);
             }
             return rfcTableContent;
         }

@@ -23,7 +23,7 @@ namespace SAP_NET_App
         public int GetDisassembledParts(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int counter = 0;
-            dt.Clear();
+            dt.Reset();
 
             // define the column headings:
             dt.Columns.Add(@"MATNR");

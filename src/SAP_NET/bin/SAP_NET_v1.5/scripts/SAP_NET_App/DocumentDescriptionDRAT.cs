@@ -23,7 +23,7 @@ namespace SAP_NET_App
         public int GetDocumentDescription(CustomProgressBar pb, string destinationName, int pbSections)
         {
             int counter = 0;
-            dt.Clear();
+            dt.Reset();
 
             // define the column headings:
             dt.Columns.Add(@"DOKAR");

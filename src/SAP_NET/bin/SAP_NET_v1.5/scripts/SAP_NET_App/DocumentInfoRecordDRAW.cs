@@ -24,7 +24,7 @@ namespace SAP_NET_App
         public int GetDocumentInfoRecords(CustomProgressBar pb, int pbSections)
         {
             int counter = 0;
-            dt.Clear();
+            dt.Reset();
 
             // define the column headings:
             dt.Columns.Add(@"DOKAR");

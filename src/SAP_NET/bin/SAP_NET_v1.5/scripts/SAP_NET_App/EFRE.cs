@@ -25,7 +25,7 @@ namespace SAP_NET_App
             dt.Columns.Add(@"RNPLNR");          // Subnetwork number
             dt.Columns.Add(@"WORKDATE");        // Date
             dt.Columns.Add(@"APNAM");           // Planned operation number
-            dt.Columns.Add(@"APDAT");           // Unit of measure of charge quantity
+            dt.Columns.Add(@"APDAT");           // Approval date
             dt.Columns.Add(@"CATSHOURS");       // Time mgmt capture record: charge quantity
             dt.Columns.Add(@"ZZFIELD1");        // extended record work
             dt.Columns.Add(@"ZZFIELD2");        // extended record work
@@ -70,6 +70,8 @@ namespace SAP_NET_App
                     fields.SetValue("FIELDNAME", @"ZZFIELD2");              // extended record work
                     fields.Append();
                     fields.SetValue("FIELDNAME", @"STATUS");                // Status: approved/rejected etc.
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", @"APDAT");                 // Approval date
 
                     // Restriction WHERE
                     IRfcTable options = iRfcFunction.GetTable("OPTIONS");
@@ -102,6 +104,7 @@ namespace SAP_NET_App
                         r[@"ZZFIELD1"] = parts[5].ToString().Trim();                // extended record work
                         r[@"ZZFIELD2"] = parts[6].ToString().Trim();                // extended record work
                         r[@"STATUS"] = parts[7].ToString();                         // Status: approved/rejected etc.
+                        r[@"APDAT"] = parts[8].ToString();                          // Approval date
 
                         dt.Rows.Add(r);
                         counter++;
