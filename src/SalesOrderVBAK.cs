@@ -162,6 +162,7 @@ namespace SAP_NET_App
                         string[] stringArray = current_salesOrder.Split(';');
                         table_count++;
                         list.Add(stringArray[0].ToString());
+                        dt.Rows.Add(stringArray);
                         System.Diagnostics.Debug.WriteLine("VBAK row: " + table_count);
                         bw.ReportProgress(Convert.ToInt32((decimal)pcount));
                         pcount += prs;

@@ -7,15 +7,29 @@ namespace SAP_NET_App.Tests
 {
     public class DatabaseDownloadTests
     {
-        static DatabaseDownloadForm Download(params string[] items)
+        static DatabaseDownloadForm Run(params string[] items)
         {
             var form = new DatabaseDownloadForm();
             var list = Sap.Field<CheckedListBox>(form, "checkedListBoxScope");
             for (int i = 0; i < list.Items.Count; i++)
                 list.SetItemChecked(i, items.Contains(((CustomListBoxItem)list.Items[i]).Description));
             Sap.Click(form, "buttonDownloadAll_Click");
-            Sap.WaitFor(() => form.allLables.Count == 2 * items.Length && form.allLables.Where((l, i) => i % 2 == 1).All(l => l.Text == "Done!"), 120);
+            Sap.WaitFor(() => form.allLables.Count == 2 * items.Length && form.allLables.Where((l, i) => i % 2 == 1).All(l => l.Text != ""), 120);
             return form;
+        }
+
+        static DatabaseDownloadForm Download(params string[] items)
+        {
+            var form = Run(items);
+            Assert.All(form.allLables.Where((l, i) => i % 2 == 1), l => Assert.Equal("Done!", l.Text));
+            return form;
+        }
+
+        // A download class as the window makes it, for the calls that the window does not make
+        static object Downloader(string name)
+        {
+            var worker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+            return System.Activator.CreateInstance(typeof(DatabaseDownloadForm).Assembly.GetType("SAP_NET_App." + name), worker);
         }
 
         // Each item ends in Done! with its files, each holding rows
@@ -162,6 +176,151 @@ namespace SAP_NET_App.Tests
             Assert.Empty(Directory.GetFiles("di/DatabaseDownloads"));
             var items = Sap.Field<CheckedListBox>(form, "checkedListBoxScope").Items.Cast<CustomListBoxItem>();
             Assert.Equal(new[] { "Vendors (LFA1)", "Vendors (LFA1)" }, items.Select(i => i.Description));
+        }
+            // An empty selection gives Done! and an empty file, not a division by zero
+        [Theory]
+        [InlineData("Sales Orders (VBAK)", "VBAK", "VBAK")]
+        [InlineData("Sales Order Items (VBAP)", "VBAP", "VBAP")]
+        [InlineData("BOM - ProBeam in 5451", "STPO", "CSAP_MAT_BOM_READ_VC_PROBEAM")]
+        [InlineData("Sales order & plant stock (MSKA/MARD)", "MSKA MARD", "MSKA MARD")]
+        [InlineData("Purchase order items (EKPO)", "EKPO", "EKPO")]
+        [InlineData("Schedule Lines (VBEP)", "VBEP", "VBEP")]
+        [InlineData("WBS Mapping (ZTFI_PT_WBS_MAP)", "ZTFI_PT_WBS_MAP", "ZTFI_PT_WBS_MAP")]
+        [InlineData("WBS Elements (PRPS)", "PRPS", "PRPS")]
+        [InlineData("Planned Orders (PLAF)", "PLAF", "PLAF")]
+        [InlineData("Projects (PROJ)", "PROJ", "PROJ")]
+        [InlineData("Prod. Order (AFPO)", "AFPO", "AFPO")]
+        [InlineData("Read Configurations", "VBAP", "CUSTOMER_CONFIGS")]
+        [InlineData("Read Order Configurations", "VBAP", "ORDER_CONFIGS")]
+        [InlineData("Read Stock Req List (MD04)", "VBAK", "")]
+        [InlineData("Roles / Users / T-Codes", "AGR_USERS AGR_1251 USR21 ADRP", "AGR_USERS AGR_1251 USERS USERNAME")]
+        [InlineData("Std. PS Template (K-00001)", "PRPSS PLPO", "PS_TEMPLATE PS_TEMPLATE_NETWORK")]
+        [InlineData("Change Master", "AENR", "AENR")]
+        [InlineData("Configuration Profiles (CUCO)", "CUCO", "CUCO")]
+        [InlineData("Actual Line Items (ACDOCA)", "ACDOCA", "ACDOCA")]
+        [InlineData("Account Descriptions (SKAT)", "SKAT", "SKAT")]
+        [InlineData("Order Master Data (AUFK)", "AUFK", "AUFK")]
+        [InlineData("Routings (PLPO)", "PLPO PLKO MAPL", "PLPO PLKO MAPL")]
+        [InlineData("Product Hierarchy", "ZSD_PH_HIER_BRF ZSD_PH_NODE", "ZSD_PH_HIER_BRF ZSD_PH_NODE")]
+        [InlineData("MRP Tables Shippable Items", "MDTB", "MDTB_Ind")]
+        public void DownloadOfAnEmptySelectionWritesAnEmptyFile(string item, string tables, string files)
+        {
+            Sap.Reset();
+            foreach (string table in tables.Split(' '))
+                File.WriteAllText("sapdata/" + table + ".json", "[]");
+            Download(item);
+            foreach (string file in files.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries))
+                Assert.Empty(Sap.Output(file));
+        }
+
+        // A failed download shows its error in place of Done!
+        [Theory]
+        [InlineData("Sales Order Items (VBAP)", "VBAP")]
+        [InlineData("Part Request (ZPT_PART_REQT)", "ZPT_PART_REQT")]
+        [InlineData("Read Stock Req List (MD04)", "ZPT_PART_REQT")]
+        [InlineData("MRP Tables Shippable Items", "ZPT_PART_REQT")]
+        [InlineData("MRP Tables Shippable Items", "MDKP")]
+        [InlineData("MRP Tables Shippable Items", "MDTB")]
+        public void FailedDownloadShowsItsError(string item, string table)
+        {
+            Sap.Reset();
+            File.Delete("sapdata/" + table + ".json");
+            var form = Run(item);
+            Assert.Contains("Table " + table + " is not available", form.allLables[1].Text);
+        }
+
+        // Each item's progress has its own place below the one before
+        [Fact]
+        public void SeveralItemsGetTheirOwnProgressPlaces()
+        {
+            Sap.Reset();
+            var form = Download("Sales Orders (VBAK)", "Sales Order Items (VBAP)", "BOM - Material Link (MAST)", "BOM - ProBeam in 5451", "BOMs in 545V");
+            Assert.Equal(new[] { 10, 70, 130, 190, 250 }, form.allLables.Where((l, i) => i % 2 == 0).Select(l => l.Location.Y));
+            Assert.Equal(new[] { 25, 85, 145, 205, 265 }, form.allCustomProgressBars.Select(p => p.Location.Y));
+        }
+
+        // The download classes run again on the same instance: their tables start anew
+        [Theory]
+        [InlineData("SalesOrderVBAK", "GetSalesOrders", "VBAK")]
+        [InlineData("SalesOrderItemsVBAP", "GetSalesOrderItems", "VBAP")]
+        [InlineData("MaterialBOMLinkMAST", "GetMaterialBOMLink", "MAST")]
+        [InlineData("MaterialDescriptionMAKT", "GetMaterialDescription", "MAKT")]
+        [InlineData("MaterialMasterMARC_545V", "GetMaterialMaster", "MARC_545V")]
+        [InlineData("PurchaseOrderItemsEKPO", "GetPurchaseOrderItems", "EKPO")]
+        [InlineData("PurchaseOrderItemsEKPO", "GetPurchaseOrderAccountAssignment", "EKKN")]
+        [InlineData("StockMSKA", "GetSalesStockToFile", "MSKA")]
+        [InlineData("StockMSKA", "GetPlantStock", "MARD")]
+        [InlineData("ScheduleLinesVBEP", "GetScheduleLines", "VBEP")]
+        [InlineData("HandlingUnits", "GetAllHandlingUnitSince2020", "VEKP")]
+        [InlineData("HandlingUnits", "GetAllHandlingUnitContentSince2020", "VEPO")]
+        [InlineData("ProjectPROJSTemplate", "GetPsTemplateWBS", "PS_TEMPLATE")]
+        [InlineData("ProjectPROJSTemplate", "GetPsTemplateNetwork", "PS_TEMPLATE_NETWORK")]
+        [InlineData("Authorizations", "GetUsersToRoles", "AGR_USERS")]
+        [InlineData("ConfigurationProfilesCUCO", "LoadConfigurationProfiles", "CUCO")]
+        [InlineData("ActualLineItemsACDOCA", "loadLineItems", "ACDOCA")]
+        [InlineData("AccountDescriptionsSKAT", "loadDescriptions", "SKAT")]
+        [InlineData("MessageStatusNAST", "loadMessages", "NAST")]
+        [InlineData("OrderMasterDataAUFK", "loadOrders", "AUFK")]
+        public void DownloadRunsTwiceOnTheSameInstance(string type, string method, string file)
+        {
+            Sap.Reset();
+            object downloader = Downloader(type);
+            var parameters = downloader.GetType().GetMethod(method).GetParameters();
+            object[] args = parameters.Select(p => p.ParameterType == typeof(int) ? 100 : p.Name == "plant" ? "545V" : p.ParameterType == typeof(string) ? (object)"TEST" : null).ToArray();
+            Sap.Call(downloader, method, args);
+            int rows = Sap.Output(file).Count;
+            Sap.Call(downloader, method, args);
+            Assert.Equal(rows, Sap.Output(file).Count);
+        }
+
+        [Fact]
+        public void HandlingUnitsOfASalesOrderAreReadTwiceOnTheSameInstance()
+        {
+            Sap.Reset();
+            object units = Downloader("HandlingUnits");
+            var first = (System.Data.DataTable)Sap.Call(units, "GetHandlingUnitBySalesOrder", "TEST", "498000108");
+            int rows = first.Rows.Count;
+            Assert.Equal(rows, ((System.Data.DataTable)Sap.Call(units, "GetHandlingUnitBySalesOrder", "TEST", "498000108")).Rows.Count);
+            object stock = Downloader("StockMSKA");
+            Sap.Call(stock, "GetSalesStock", "TEST", "498000108");
+            Assert.NotEmpty(((System.Data.DataTable)Sap.Call(stock, "GetSalesStock", "TEST", "498000108")).Rows);
+        }
+
+        [Fact]
+        public void MaterialDescriptionReturnsTheNumberOfRows()
+        {
+            Sap.Reset();
+            object rows = Sap.Call(Downloader("MaterialDescriptionMAKT"), "GetMaterialDescription", null, "TEST", 100);
+            Assert.Equal(Sap.Output("MAKT").Count, rows);
+        }
+
+        // The sales order list writes the orders to VBAK, not an empty table over them
+        [Fact]
+        public void SalesOrderListWritesTheOrdersToVBAK()
+        {
+            Sap.Reset();
+            object orders = Downloader("SalesOrderVBAK");
+            orders.GetType().GetMethod("GetSalesOrderList", new[] { typeof(CustomProgressBar), typeof(int) }).Invoke(orders, new object[] { null, 100 });
+            Assert.Equal(new[] { "0498000071", "0498000108", "0498000112" }, Sap.Output("VBAK").Select(o => (string)o["VBELN"]));
+        }
+
+        [Fact]
+        public void LaborCarriesItsApprovalDate()
+        {
+            Sap.Reset();
+            Download("EFRE Labor (CATSDB)");
+            Assert.Equal(new[] { "2026-11-05", "2026-11-06" }, Sap.Output("CATSDB").Select(r => (string)r["APDAT"]));
+        }
+
+        // A semicolon in the description stays in it and moves no other field
+        [Fact]
+        public void ChangeMasterKeepsASemicolonInTheDescription()
+        {
+            Sap.Reset();
+            File.WriteAllText("sapdata/AENR.json", File.ReadAllText("sapdata/AENR.json").Replace("Beam line dependencies", "Beam line; dependencies"));
+            Download("Change Master");
+            var change = Sap.Output("AENR").First(c => (string)c["AENNR"] == "PT-ECO-0850");
+            Assert.Equal("Beam line; dependencies/USER01/2026-01-10/NEW", change["AETXT"] + "/" + change["ANNAM"] + "/" + change["DATUV"] + "/" + change["AEGRU"]);
         }
     }
 }
