@@ -84,7 +84,7 @@ namespace SAP_NET_App
 
         private void dataGridView1_CellClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex == this.dataGridView1.Columns["update_column"].Index && e.RowIndex >= 0 && dataGridView1.Rows[e.RowIndex].DataBoundItem != null)
+            if (e.ColumnIndex == this.dataGridView1.Columns["update_column"].Index && e.RowIndex >= 0)
             {
                 DataRow row = ((DataRowView)(dataGridView1.Rows[e.RowIndex].DataBoundItem)).Row;
                 OrderBOMQty item = new OrderBOMQty();

@@ -167,5 +167,22 @@ namespace SAP_NET_App.Tests
             Assert.Equal("ELE_231201_SEL / T:5 / Status:1\r\n", Sap.Field<TextBox>(form, "textBoxMainDepResults").Text);
             Assert.Equal("ELE_231201_QTY / T:7 / Status:2\r\nELE_231305_QTY / T:7 / Status:2\r\n", Sap.Field<TextBox>(form, "textBoxMainDepResultsQty").Text);
         }
+            [Fact]
+        public void ClickOnTheUpdateColumnsHeaderWritesNothing()
+        {
+            Sap.Reset();
+            var form = new TableVariantForm();
+            ClickUpdate(form, -1);
+            Assert.Equal(5, Entries().Length);
+        }
+
+        [Fact]
+        public void FinalCheckWithoutWorkPackageGivesItsMessage()
+        {
+            Sap.Reset();
+            var form = Dependencies("231201", "PT-ECO-0855", null);
+            Assert.Contains("Work Package not selected!", Sap.Answer("OK", () => Sap.Click(form, "buttonFinalCheck_Click")));
+            Assert.Equal("", Sap.Field<TextBox>(form, "textBoxMainDepResults").Text);
+        }
     }
 }

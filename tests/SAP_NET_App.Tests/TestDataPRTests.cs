@@ -178,7 +178,7 @@ namespace SAP_NET_App.Tests
             Sap.Click(form, "buttonMoveHU_Click");
 
             var line = Sap.Table("MSEG").Single();
-            Assert.Equal("4900000001/311/PT-100245/PT01/0498000108/000020/4", line["MBLNR"] + "/" + line["BWART"] + "/" + line["MATNR"] + "/" + line["LGORT"] + "/" + line["KDAUF"] + "/" + line["KDPOS"] + "/" + line["MENGE"]);
+            Assert.Equal("4900000001/311/PT-100245/PT01/HUTR/0498000108/000020/4", line["MBLNR"] + "/" + line["BWART"] + "/" + line["MATNR"] + "/" + line["LGORT"] + "/" + line["UMLGO"] + "/" + line["KDAUF"] + "/" + line["KDPOS"] + "/" + line["MENGE"]);
             CheckHU(form);
             Assert.Equal("Stock @ HU", Cell(StockRow(form, "PT-100245"), "STATUS"));
         }
@@ -191,6 +191,52 @@ namespace SAP_NET_App.Tests
             Sap.Click(form, "buttonCleanUp_Click");
             var marked = Grid(form).Rows.Cast<DataGridViewRow>().Where(r => r.DefaultCellStyle.BackColor == System.Drawing.Color.Blue).Select(r => Cell(r, "SR"));
             Assert.Equal(new[] { "4" }, marked);
+        }
+            // A second order of the same instance takes only its own materials
+        [Fact]
+        public void CreatePOTwiceOrdersOnlyTheMaterialsOfEachCall()
+        {
+            Sap.Reset();
+            var po = new CreatePO();
+            po.loadDataSPR("498000108", new[] { "231201" });
+            po.loadDataSPR("498000108", new[] { "231305" });
+            Assert.Equal(new[] { "231305" }, Sap.Table("EKPO").Where(i => (string)i["EBELN"] == "4500000014").Select(i => (string)i["MATNR"]));
+        }
+
+        // No material: the error of the part request read, and no order
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CreatePOWithoutMaterialsGivesItsError(bool standard)
+        {
+            Sap.Reset();
+            Assert.StartsWith("Error when reading the part requests", Assert.ThrowsAny<System.Exception>(() => CreatePO("498000108", "", standard)).Message);
+            Assert.Equal(2, Sap.Table("EKKO").Count);
+        }
+
+        // A failed read shows its error and Get Order can be pressed again
+        [Fact]
+        public void GetOrderWithoutThePartRequestTableGivesItsError()
+        {
+            Sap.Reset();
+            System.IO.File.Delete("sapdata/ZPT_PART_REQT.json");
+            var form = new TestDataPRForm();
+            form.Show();
+            string message = Sap.Answer("OK", () => { Sap.Click(form, "buttonGetOrder_Click"); Sap.WaitForWorker(form, "bw_PartRequestThread"); });
+            Assert.Contains("Table ZPT_PART_REQT is not available", message);
+            Assert.True(Sap.Field<Button>(form, "buttonGetOrder").Enabled);
+        }
+
+        // SAP's refusal to pack is the error: no commit, no handling unit in the rows
+        [Fact]
+        public void PackHUIntoAnUnknownHandlingUnitGivesItsError()
+        {
+            Sap.Reset();
+            var form = CheckStock();
+            Sap.Field<TextBox>(form, "textBoxHU").Text = "7000009999";
+            Assert.Contains("Handling unit 00000000007000009999 does not exist", Assert.ThrowsAny<System.Exception>(() => Pack(form, "231201")).Message);
+            Assert.Equal("", Cell(StockRow(form, "231201"), "HU"));
+            Assert.Equal(3, Sap.Table("VEPO").Count);
         }
     }
 }
