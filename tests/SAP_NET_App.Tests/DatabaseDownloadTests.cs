@@ -273,6 +273,7 @@ namespace SAP_NET_App.Tests
             Assert.Equal(rows, Sap.Output(file).Count);
         }
 
+        // Handling units and sales order stock of an order, read twice; an order without stock has none
         [Fact]
         public void HandlingUnitsOfASalesOrderAreReadTwiceOnTheSameInstance()
         {
@@ -284,6 +285,7 @@ namespace SAP_NET_App.Tests
             object stock = Downloader("StockMSKA");
             Sap.Call(stock, "GetSalesStock", "TEST", "498000108");
             Assert.NotEmpty(((System.Data.DataTable)Sap.Call(stock, "GetSalesStock", "TEST", "498000108")).Rows);
+            Assert.Empty(((System.Data.DataTable)Sap.Call(stock, "GetSalesStock", "TEST", "498000999")).Rows);
         }
 
         [Fact]
