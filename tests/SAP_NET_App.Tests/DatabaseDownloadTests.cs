@@ -177,7 +177,8 @@ namespace SAP_NET_App.Tests
             var items = Sap.Field<CheckedListBox>(form, "checkedListBoxScope").Items.Cast<CustomListBoxItem>();
             Assert.Equal(new[] { "Vendors (LFA1)", "Vendors (LFA1)" }, items.Select(i => i.Description));
         }
-            // An empty selection gives Done! and an empty file, not a division by zero
+
+        // An empty selection gives Done! and an empty file, not a division by zero
         [Theory]
         [InlineData("Sales Orders (VBAK)", "VBAK", "VBAK")]
         [InlineData("Sales Order Items (VBAP)", "VBAP", "VBAP")]

@@ -167,7 +167,8 @@ namespace SAP_NET_App.Tests
             Assert.Equal("ELE_231201_SEL / T:5 / Status:1\r\n", Sap.Field<TextBox>(form, "textBoxMainDepResults").Text);
             Assert.Equal("ELE_231201_QTY / T:7 / Status:2\r\nELE_231305_QTY / T:7 / Status:2\r\n", Sap.Field<TextBox>(form, "textBoxMainDepResultsQty").Text);
         }
-            [Fact]
+
+        [Fact]
         public void ClickOnTheUpdateColumnsHeaderWritesNothing()
         {
             Sap.Reset();

@@ -192,7 +192,8 @@ namespace SAP_NET_App.Tests
             var marked = Grid(form).Rows.Cast<DataGridViewRow>().Where(r => r.DefaultCellStyle.BackColor == System.Drawing.Color.Blue).Select(r => Cell(r, "SR"));
             Assert.Equal(new[] { "4" }, marked);
         }
-            // A second order of the same instance takes only its own materials
+
+        // A second order of the same instance takes only its own materials
         [Fact]
         public void CreatePOTwiceOrdersOnlyTheMaterialsOfEachCall()
         {
