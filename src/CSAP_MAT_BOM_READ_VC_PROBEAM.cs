@@ -42,7 +42,7 @@ namespace SAP_NET_App
 
                     int T_STPOCount = T_STPO.Count;
 
-                    decimal i = T_STPOCount > 0 ? (decimal)pbSections / (decimal)T_STPOCount : 0;
+                    decimal i = T_STPOCount > 0 ? (decimal)pbSections / T_STPOCount : 0;
                     decimal j = i;
                     DataTable dt = GetDataTableFromRFCTable(T_STPO);
                     foreach (DataRow row in dt.Rows)

@@ -224,7 +224,7 @@ namespace SAP_NET_App
                     IRfcTable data = rfcGetDataFromTable.GetTable("DATA");
                     int allRecords = data.Count;
                     
-                    decimal x = allRecords > 0 ? (decimal)pbSections / (decimal)allRecords : 0;
+                    decimal x = allRecords > 0 ? (decimal)pbSections / allRecords : 0;
                     decimal y = x;
 
                     foreach (IRfcStructure row in data)
@@ -314,7 +314,7 @@ namespace SAP_NET_App
                     IRfcTable data = rfcGetDataFromTable.GetTable("DATA");
                     int allRecords = data.Count;
 
-                    decimal x = allRecords > 0 ? (decimal)pbSections / (decimal)allRecords : 0;
+                    decimal x = allRecords > 0 ? (decimal)pbSections / allRecords : 0;
                     decimal y = x;
 
                     foreach (IRfcStructure row in data)

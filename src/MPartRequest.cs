@@ -116,7 +116,7 @@ namespace SAP_NET_App
                     rfcFunction.Invoke(rfcDestination);
                     IRfcTable materialTable = rfcFunction.GetTable("DATA");
                     Int32 y = materialTable.Count;
-                    decimal testPB = y > 0 ? (decimal)pbSections / (decimal)y : 0;
+                    decimal testPB = y > 0 ? (decimal)pbSections / y : 0;
                     decimal testCount = testPB;
                     foreach (IRfcStructure line in materialTable)
                     {

@@ -52,7 +52,7 @@ namespace SAP_NET_App
             DataTable ShipDataTable = JsonConvert.DeserializeObject<DataTable>(File.ReadAllText(path + "MRPShippingData.json"));
 
             int numberOfRows = ShipDataTable.Rows.Count;
-            decimal d = numberOfRows > 0 ? 100 / (decimal)numberOfRows : 0; // Give percentage per row for pb
+            decimal d = numberOfRows > 0 ? pbSections / (decimal)numberOfRows : 0; // Give percentage per row for pb
 
             decimal pbPos = d;
 

@@ -114,7 +114,7 @@ namespace SAP_NET_App
             // dt1 order is MATNR, WERKS, PSTAT, MMSTA, DISMM, BESKZ, SOBSL, SERNP, SBDKZ
             materialArray = LoadMaterial545VArray(destinationName);
             Int32 matCount = materialArray.Count;
-            decimal testPB = matCount > 0 ? (decimal)pbSections / (decimal)matCount : 0;
+            decimal testPB = matCount > 0 ? (decimal)pbSections / matCount : 0;
             decimal testCount = testPB;
             for (Int32 i = 0; i < materialArray.Count; i++) 
             {

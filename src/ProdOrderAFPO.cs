@@ -71,7 +71,7 @@ namespace SAP_NET_App {
                     IRfcTable prod_orders = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = prod_orders.Count;
 
-                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
+                    Decimal step = x > 0 ? (Decimal)pbSections / x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure prod_order in prod_orders) {

@@ -86,7 +86,7 @@ namespace SAP_NET_App {
                     IRfcTable data = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = data.Count;
 
-                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
+                    Decimal step = x > 0 ? (Decimal)pbSections / x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure row in data) {
@@ -157,7 +157,7 @@ namespace SAP_NET_App {
                     IRfcTable data = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = data.Count;
 
-                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
+                    Decimal step = x > 0 ? (Decimal)pbSections / x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure row in data) {

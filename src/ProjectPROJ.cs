@@ -53,7 +53,7 @@ namespace SAP_NET_App {
                     IRfcTable projects = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = projects.Count;
 
-                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
+                    Decimal step = x > 0 ? (Decimal)pbSections / x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure project in projects) {

@@ -85,7 +85,7 @@ namespace SAP_NET_App {
                     IRfcTable projects = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = projects.Count;
 
-                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
+                    Decimal step = x > 0 ? (Decimal)pbSections / x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure project in projects) {
@@ -163,7 +163,7 @@ namespace SAP_NET_App {
                     IRfcTable data = readTableFunc.GetTable("DATA"); // this table holds the results
                     Int32 x = data.Count;
 
-                    Decimal step = x > 0 ? (Decimal)pbSections / (Decimal)x : 0;
+                    Decimal step = x > 0 ? (Decimal)pbSections / x : 0;
                     Decimal runStep = step;
 
                     foreach (IRfcStructure network in data) {

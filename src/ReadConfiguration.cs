@@ -29,7 +29,7 @@ namespace SAP_NET_App
 
             customerConfigs = LoadCustomerConfigs(pb, destinationName);
             int iTotalConfigs = customerConfigs.Count;
-            decimal fraction = iTotalConfigs > 0 ? (decimal)pbSections / (decimal)iTotalConfigs : 0;
+            decimal fraction = iTotalConfigs > 0 ? (decimal)pbSections / iTotalConfigs : 0;
             decimal temp = fraction;
 
             for (int i = 0; i < customerConfigs.Count; i++)
@@ -163,7 +163,7 @@ namespace SAP_NET_App
                     IRfcTable targetTable = oFunction.GetTable("STB");
                     DataTable dtTemp = GetDataTableFromRFCTable(targetTable);
                     int totalItems = targetTable.Count;
-                    decimal fraction = totalItems > 0 ? (decimal)100 / (decimal)totalItems : 0;
+                    decimal fraction = totalItems > 0 ? (decimal)100 / totalItems : 0;
                     decimal temp = fraction;
 
 

@@ -30,7 +30,7 @@ namespace SAP_NET_App
 
 
             int iTotalParts = dt.Rows.Count;
-            decimal fraction = iTotalParts > 0 ? (decimal)pbSections / (decimal)iTotalParts : 0;
+            decimal fraction = iTotalParts > 0 ? (decimal)pbSections / iTotalParts : 0;
             decimal temp = fraction;
 
             foreach (System.Data.DataRow row in dt.Rows)

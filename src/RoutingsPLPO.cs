@@ -94,7 +94,7 @@ namespace SAP_NET_App
                         dr["LTXA1"] = stringArray[5].ToString().Trim();
                         dt.Rows.Add(dr);
                         table_count++;
-                        bw.ReportProgress(Convert.ToInt32((decimal)pcount));
+                        bw.ReportProgress(Convert.ToInt32(pcount));
                         pcount += prs;
                     }
 
@@ -178,7 +178,7 @@ namespace SAP_NET_App
                         dr["KTEXT"] = stringArray[7].ToString().Trim();
                         dt1.Rows.Add(dr);
                         table_count++;
-                        bw.ReportProgress(Convert.ToInt32((decimal)pcount));
+                        bw.ReportProgress(Convert.ToInt32(pcount));
                         pcount += prs;
                     }
 
@@ -263,7 +263,7 @@ namespace SAP_NET_App
 
                         dt2.Rows.Add(dr);
                         table_count++;
-                        bw.ReportProgress(Convert.ToInt32((decimal)pcount));
+                        bw.ReportProgress(Convert.ToInt32(pcount));
                         pcount += prs;
                     }
 

@@ -108,7 +108,7 @@ namespace SAP_NET_App
                         dt.Rows.Add(dr);
                         table_count++;
                         System.Diagnostics.Debug.WriteLine("VBAP row: " + table_count);
-                        bw.ReportProgress(Convert.ToInt32((decimal)pcount));
+                        bw.ReportProgress(Convert.ToInt32(pcount));
                         pcount += prs;
                     }
 

@@ -91,7 +91,7 @@ namespace SAP_NET_App
                         dt.Rows.Add(dr);
                         table_count++;
                         System.Diagnostics.Debug.WriteLine("VBAK row: " + table_count);
-                        bw.ReportProgress(Convert.ToInt32((decimal)pcount));
+                        bw.ReportProgress(Convert.ToInt32(pcount));
                         pcount += prs;
                     }
 
@@ -164,7 +164,7 @@ namespace SAP_NET_App
                         list.Add(stringArray[0].ToString());
                         dt.Rows.Add(stringArray);
                         System.Diagnostics.Debug.WriteLine("VBAK row: " + table_count);
-                        bw.ReportProgress(Convert.ToInt32((decimal)pcount));
+                        bw.ReportProgress(Convert.ToInt32(pcount));
                         pcount += prs;
                     }
 

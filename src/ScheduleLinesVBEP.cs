@@ -45,31 +45,31 @@ namespace SAP_NET_App
                     func.SetValue("DELIMITER", ";");
                     func.SetValue("NO_DATA", "");
 
-                    IRfcTable table1 = func.GetTable("FIELDS");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "VBELN");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "POSNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "ETENR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "ETTYP");
+                    IRfcTable fields = func.GetTable("FIELDS");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "VBELN");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "POSNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "ETENR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "ETTYP");
 
-                    IRfcTable table4 = func.GetTable("OPTIONS");
-                    table4.Append();
-                    table4.SetValue("TEXT", "VBELN BETWEEN '0498000000' AND '0498999999'");
+                    IRfcTable options = func.GetTable("OPTIONS");
+                    options.Append();
+                    options.SetValue("TEXT", "VBELN BETWEEN '0498000000' AND '0498999999'");
                    
 
                     func.Invoke(rfcDestination);
 
-                    IRfcTable table5 = func.GetTable("DATA");
+                    IRfcTable data = func.GetTable("DATA");
 
-                    int count = (int)table5.Count;
+                    int count = data.Count;
 
                     decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
-                    foreach (IRfcStructure structure in table5)
+                    foreach (IRfcStructure structure in data)
                     {
                        
                         String rowString = structure.GetValue("WA").ToString();

@@ -48,34 +48,34 @@ namespace SAP_NET_App
                     func.SetValue("DELIMITER", ";");
                     func.SetValue("NO_DATA", "");
 
-                    IRfcTable table1 = func.GetTable("FIELDS");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "KALAB");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "LGORT");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "MATNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "POSNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "VBELN");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "WERKS");
+                    IRfcTable fields = func.GetTable("FIELDS");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "KALAB");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "LGORT");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "MATNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "POSNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "VBELN");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "WERKS");
 
-                    IRfcTable table4 = func.GetTable("OPTIONS");
-                    table4.Append();
-                    table4.SetValue("TEXT", "VBELN BETWEEN '0498000000' AND '0498999999'");
+                    IRfcTable options = func.GetTable("OPTIONS");
+                    options.Append();
+                    options.SetValue("TEXT", "VBELN BETWEEN '0498000000' AND '0498999999'");
                     
                     func.Invoke(rfcDestination);
 
-                    IRfcTable table5 = func.GetTable("DATA");
+                    IRfcTable data = func.GetTable("DATA");
 
-                    int count = (int)table5.Count;
+                    int count = data.Count;
 
                     decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
-                    foreach (IRfcStructure structure in table5)
+                    foreach (IRfcStructure structure in data)
                     {   
                         String rowString = structure.GetValue("WA").ToString();
 
@@ -139,34 +139,34 @@ namespace SAP_NET_App
                     func.SetValue("DELIMITER", ";");
                     func.SetValue("NO_DATA", "");
 
-                    IRfcTable table1 = func.GetTable("FIELDS");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "KALAB");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "LGORT");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "MATNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "POSNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "VBELN");
+                    IRfcTable fields = func.GetTable("FIELDS");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "KALAB");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "LGORT");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "MATNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "POSNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "VBELN");
 
-                    IRfcTable table4 = func.GetTable("OPTIONS");
-                    table4.Append();
-                    table4.SetValue("TEXT", "(VBELN EQ '0" + (salesOrder ?? "").Replace("'", "''") + "') AND ");
-                    table4.Append();
-                    table4.SetValue("TEXT", "(WERKS EQ '5451')");
+                    IRfcTable options = func.GetTable("OPTIONS");
+                    options.Append();
+                    options.SetValue("TEXT", "(VBELN EQ '0" + (salesOrder ?? "").Replace("'", "''") + "') AND ");
+                    options.Append();
+                    options.SetValue("TEXT", "(WERKS EQ '5451')");
 
                     func.Invoke(rfcDestination);
 
-                    IRfcTable table5 = func.GetTable("DATA");
+                    IRfcTable data = func.GetTable("DATA");
 
-                    int count = (int)table5.Count;
+                    int count = data.Count;
 
                     decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
-                    foreach (IRfcStructure structure in table5)
+                    foreach (IRfcStructure structure in data)
                     {
                         String rowString = structure.GetValue("WA").ToString();
 
@@ -216,30 +216,30 @@ namespace SAP_NET_App
                     func.SetValue("DELIMITER", ";");
                     func.SetValue("NO_DATA", "");
 
-                    IRfcTable table1 = func.GetTable("FIELDS");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "MATNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "LGORT");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "LABST");
+                    IRfcTable fields = func.GetTable("FIELDS");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "MATNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "LGORT");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "LABST");
 
-                    IRfcTable table4 = func.GetTable("OPTIONS");
-                    table4.Append();
-                    table4.SetValue("TEXT", "(WERKS EQ '5451') AND ");
-                    table4.Append();
-                    table4.SetValue("TEXT", "(LABST > '0')");
+                    IRfcTable options = func.GetTable("OPTIONS");
+                    options.Append();
+                    options.SetValue("TEXT", "(WERKS EQ '5451') AND ");
+                    options.Append();
+                    options.SetValue("TEXT", "(LABST > '0')");
 
                     func.Invoke(rfcDestination);
 
-                    IRfcTable table5 = func.GetTable("DATA");
+                    IRfcTable data = func.GetTable("DATA");
 
-                    int count = (int)table5.Count;
+                    int count = data.Count;
 
                     decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
-                    foreach (IRfcStructure structure in table5)
+                    foreach (IRfcStructure structure in data)
                     {
 
                         String rowString = structure.GetValue("WA").ToString();

@@ -46,34 +46,34 @@ namespace SAP_NET_App
                     func.SetValue("DELIMITER", ";");
                     func.SetValue("NO_DATA", "");
 
-                    IRfcTable table1 = func.GetTable("FIELDS");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "PSPNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "POSID");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "POST1");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "OBJNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "PBUKR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "WERKS");
+                    IRfcTable fields = func.GetTable("FIELDS");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "PSPNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "POSID");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "POST1");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "OBJNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "PBUKR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "WERKS");
 
-                    IRfcTable table4 = func.GetTable("OPTIONS");
-                    table4.Append();
-                    table4.SetValue("TEXT", "POSID LIKE 'K%'");
+                    IRfcTable options = func.GetTable("OPTIONS");
+                    options.Append();
+                    options.SetValue("TEXT", "POSID LIKE 'K%'");
 
                     func.Invoke(rfcDestination);
 
-                    IRfcTable table5 = func.GetTable("DATA");
+                    IRfcTable data = func.GetTable("DATA");
 
-                    int count = (int)table5.Count;
+                    int count = data.Count;
 
                     decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
-                    foreach (IRfcStructure structure in table5)
+                    foreach (IRfcStructure structure in data)
                     {
 
                         String rowString = structure.GetValue("WA").ToString();

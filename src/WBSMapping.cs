@@ -45,28 +45,28 @@ namespace SAP_NET_App
                     func.SetValue("DELIMITER", ";");
                     func.SetValue("NO_DATA", "");
 
-                    IRfcTable table1 = func.GetTable("FIELDS");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "MATNR");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "PLANT_IND");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "ATWRT");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "WBS_POST_FIX");
-                    table1.Append();
-                    table1.SetValue("FIELDNAME", "WBS_CHANGE");
+                    IRfcTable fields = func.GetTable("FIELDS");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "MATNR");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "PLANT_IND");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "ATWRT");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "WBS_POST_FIX");
+                    fields.Append();
+                    fields.SetValue("FIELDNAME", "WBS_CHANGE");
 
                     func.Invoke(rfcDestination);
 
-                    IRfcTable table2 = func.GetTable("DATA");
+                    IRfcTable data = func.GetTable("DATA");
 
-                    int count = (int)table2.Count;
+                    int count = data.Count;
 
                     decimal percentSegment = count > 0 ? pbSections / (decimal)count : 0;
                     decimal percent = percentSegment;
 
-                    foreach (IRfcStructure structure in table2)
+                    foreach (IRfcStructure structure in data)
                     {
 
                         String rowString = structure.GetValue("WA").ToString();

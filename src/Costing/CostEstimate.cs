@@ -24,7 +24,7 @@ namespace SAP_NET_App.Costing
             List<CustomerConfig> confs = new List<CustomerConfig>();
             confs = LoadCustomerConfigs(pb, destinationName);
             int confLoadSuccessCount = confs.Count;
-            decimal interval = confLoadSuccessCount > 0 ? (decimal)pbSections/(decimal)confLoadSuccessCount : 0;
+            decimal interval = confLoadSuccessCount > 0 ? (decimal)pbSections/confLoadSuccessCount : 0;
             decimal temp = interval;
             for (int i = 0; i < confs.Count; i++)
             {
