@@ -91,8 +91,6 @@ namespace SAP_NET_App
 
         public void GetBOMdependencies(CustomProgressBar pb, String destinationName, int pbSections, String material)
         {
-            DataTable tableOne = new DataTable();
-            DataTable tableTwo = new DataTable();
 
             try
             {

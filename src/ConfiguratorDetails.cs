@@ -54,7 +54,6 @@ namespace SAP_NET_App
             DataTable cawnt = new DataTable();
             int count = 0;
             string materialType = "";
-            string plant = "";
             dt.Clear();
             dt.Columns.Add("ATINN"); // 0
             dt.Columns.Add("ATZHL"); // 1
@@ -186,8 +185,7 @@ namespace SAP_NET_App
             // MATERIAL -> KSML
             // KSML -> CABN(CLINT)
             // CABN.ATNAM -> CABNT
-            DataTable ksmlTable = new DataTable();
-            ksmlTable = LoadKSML(pb, pbSections, classNo);
+            DataTable ksmlTable = LoadKSML(pb, pbSections, classNo);
             ksmlTable = LoadCABNfromFile(pb, pbSections, ksmlTable);
             LoadCABNTfromFile(pb, pbSections, ksmlTable, filename);
         }

@@ -80,7 +80,6 @@ namespace SAP_NET_App
             bw.DoWork += new DoWorkEventHandler(
             delegate (object o, DoWorkEventArgs args)
             {
-                string b = o.ToString();
                 callClass(di, bw, pb);
             });
             bw.ProgressChanged += new ProgressChangedEventHandler(

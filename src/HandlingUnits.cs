@@ -84,7 +84,6 @@ namespace SAP_NET_App
                     rfcGetDataFromTable.Invoke(rfcDestination);
 
                     IRfcTable data = rfcGetDataFromTable.GetTable("DATA");
-                    int allRecordsM = data.Count;
 
                     foreach (IRfcStructure row in data)
                     {

@@ -549,7 +549,6 @@ namespace SAP_NET_App
                     bapiQuery.Invoke(rfcDestination);
 
                     IRfcTable results = bapiQuery.GetTable("DATA");
-                    int rowCount = results.Count;
 
                     foreach (IRfcStructure row in results)
                     {

@@ -160,7 +160,6 @@ namespace SAP_NET_App
                     oFunction.Invoke(rfcDestination);
 
                     IRfcTable targetTable = oFunction.GetTable("DATA");
-                    int iTotalItems = targetTable.Count;
 
                     foreach (IRfcStructure row in targetTable)
                     {

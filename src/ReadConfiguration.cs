@@ -25,9 +25,8 @@ namespace SAP_NET_App
         {
             DataTable dtBOM = new DataTable();
             DataTable dtBOMcurrent = new DataTable();
-            List<CustomerConfig> customerConfigs = new List<CustomerConfig>();
 
-            customerConfigs = LoadCustomerConfigs(pb, destinationName);
+            List<CustomerConfig> customerConfigs = LoadCustomerConfigs(pb, destinationName);
             int iTotalConfigs = customerConfigs.Count;
             decimal fraction = iTotalConfigs > 0 ? (decimal)pbSections / iTotalConfigs : 0;
             decimal temp = fraction;

@@ -24,7 +24,6 @@ namespace SAP_NET_App
         {
             DataTable dtBOM = new DataTable();
             DataTable dtBOMcurrent = new DataTable();
-            DataTable dtAllDisassembledParts = new DataTable();
 
             LoadDependencies(destinationName);
 

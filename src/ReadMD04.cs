@@ -26,8 +26,7 @@ namespace SAP_NET_App
         {
             DataTable dtBOM = new DataTable();
             DataTable ms = new DataTable();
-            List<string> orders = new List<string>();
-            orders = LoadOrders(pb, destinationName, onlySalesOrder);
+            List<string> orders = LoadOrders(pb, destinationName, onlySalesOrder);
             int ordersLength = orders.Count;
             decimal step = ordersLength > 0 ? pbSections / (decimal)ordersLength : 0;
             decimal val = step;
@@ -150,7 +149,6 @@ namespace SAP_NET_App
                     f.Invoke(this.rfcDestination);
                     //get result data
                     IRfcTable qtyMat = f.GetTable("DATA");
-                    int lenChanges = qtyMat.Count;
                     foreach (IRfcStructure row in qtyMat)
                     {
                         String joinedRows = row.GetValue("WA").ToString();

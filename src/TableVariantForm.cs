@@ -242,9 +242,8 @@ namespace SAP_NET_App
             }
             string WorkPackage = comboBoxWorkPackageDep.SelectedItem.ToString();
             //1. Load and check Selection Procedures
-            DataTable MainDepResults = new DataTable();
             SAP_NET_App.TestDataPR.MaintainDependencies mainMaintainDependenciesMaintainer = new SAP_NET_App.TestDataPR.MaintainDependencies();
-            MainDepResults = mainMaintainDependenciesMaintainer.loadDependencies(tables, WorkPackage);
+            DataTable MainDepResults = mainMaintainDependenciesMaintainer.loadDependencies(tables, WorkPackage);
             foreach (DataRow row in MainDepResults.Rows)
             {
                 String lastChars = row[0].ToString().Substring(row[0].ToString().Length - 3, 3);

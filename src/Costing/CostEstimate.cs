@@ -21,11 +21,9 @@ namespace SAP_NET_App.Costing
         {
             DataTable dtRelationsip = new DataTable();
             DataTable dt = new DataTable();
-            List<CustomerConfig> confs = new List<CustomerConfig>();
-            confs = LoadCustomerConfigs(pb, destinationName);
+            List<CustomerConfig> confs = LoadCustomerConfigs(pb, destinationName);
             int confLoadSuccessCount = confs.Count;
             decimal interval = confLoadSuccessCount > 0 ? (decimal)pbSections/confLoadSuccessCount : 0;
-            decimal temp = interval;
             for (int i = 0; i < confs.Count; i++)
             {
                 dt = ReadConfigurableBOM(destinationName, confs[i]);
@@ -217,7 +215,6 @@ namespace SAP_NET_App.Costing
                 RfcRepository rfcrepoBAPI_CFG_CREATE = rfcDestination.Repository; 
                 RfcRepository rfcrepoBAPI_CFGINST_INCOMPLETE_CHECK = rfcDestination.Repository; 
                 RfcRepository rfcrepoBAPI_CFG_READ = rfcDestination.Repository;
-                RfcRepository rfcrepoBAPI_TRANSACTION_COMMIT = rfcDestination.Repository;
 
                 if (rfcDestination != null)
                 {
@@ -284,7 +281,6 @@ namespace SAP_NET_App.Costing
 
                     BAPICreate.Invoke(rfcDestination);
 
-                    string handle = BAPICreate.GetValue("CFG_HANDLE").ToString();
                     string inst = BAPICreate.GetValue("ROOT_INSTANCE").ToString();
 
                     IRfcFunction BAPIBAPI_CFGINST_INCOMPLETE_CHECK = rfcrepoBAPI_CFGINST_INCOMPLETE_CHECK.CreateFunction("BAPI_CFGINST_INCOMPLETE_CHECK");

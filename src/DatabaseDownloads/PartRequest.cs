@@ -191,7 +191,6 @@ namespace SAP_NET_App.DatabaseDownloads
         //RFC_READ_TABLE
         public DataTable GetPartRequestAll(CustomProgressBar pb, string destinationName, int pbSections)
         {
-            int i = 0;
             //Create Column Names
             dt.Reset();
             dt.Columns.Add("SR",typeof(int));

@@ -16,7 +16,6 @@ namespace SAP_NET_App.TestDataPR
 
         public DataTable createHU()
         {
-            int lowerbound = 10;
             DataTable rfcTableContent = new DataTable();
            
             try
@@ -40,7 +39,6 @@ namespace SAP_NET_App.TestDataPR
                         m.Invoke(rfcDestination);
                         bapiCommit.Invoke(rfcDestination);
                         IRfcStructure huHeader = m.GetStructure("HUHEADER");
-                        string HUID = huHeader.GetValue("HU_ID").ToString();
                         string HUEXID = huHeader.GetValue("HU_EXID").ToString();
 
                         rfcTableContent.Columns.Add("Test");
@@ -264,8 +262,7 @@ namespace SAP_NET_App.TestDataPR
         {
             string material_doc = "";
 
-            DataTable huContent = new DataTable();
-            huContent = getHUContent(hu);
+            DataTable huContent = getHUContent(hu);
 
             List<PackObject> packingList = new List<PackObject>();
 

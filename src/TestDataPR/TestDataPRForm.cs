@@ -268,10 +268,9 @@ namespace SAP_NET_App.TestDataPR
 		{
 			string ret = "";
 			
-			DataTable dt = new DataTable();
 			CreateMaterial cm = new CreateMaterial();
 			
-			dt = cm.createHU();
+			DataTable dt = cm.createHU();
 
 			foreach (DataRow dr in dt.Rows)
 					ret = ret + dr[0] + "\n";
@@ -447,7 +446,6 @@ namespace SAP_NET_App.TestDataPR
 		
 		void TestDataPRForm_Resize(object sender, EventArgs e)
 		{
-			int width = this.Width;
 			int height = this.Height;
 			
 			tabControl1.Height = height - 90;
