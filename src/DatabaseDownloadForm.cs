@@ -144,8 +144,8 @@ namespace SAP_NET_App
                     clsP.GetProjects(pb, destinationName, pbSections);
                     break;
                 case "Prod. Order (AFPO)":
-                    ProdOrderAFPO clsP54 = new ProdOrderAFPO(worker);
-                    clsP54.GetProdOrders(pb, destinationName, pbSections);
+                    ProdOrderAFPO clsProdOrd = new ProdOrderAFPO(worker);
+                    clsProdOrd.GetProdOrders(pb, destinationName, pbSections);
                     break;
                 case "Part Request (ZPT_PART_REQT)":
                     DatabaseDownloads.PartRequest clsPR = new DatabaseDownloads.PartRequest(worker);
@@ -193,8 +193,8 @@ namespace SAP_NET_App
                     clsPlanOrd.GetPlannedOrders(pb, destinationName, pbSections);
                     break;
                 case "Read Configurations":
-                    ReadConfiguration clsCU64 = new ReadConfiguration(worker); ;
-                    clsCU64.loadConfiguration(pb, destinationName, pbSections);
+                    ReadConfiguration clsConfigurations = new ReadConfiguration(worker); ;
+                    clsConfigurations.loadConfiguration(pb, destinationName, pbSections);
                     break;
                 case "Read Stock Req List (MD04)":
                     string plant = textBoxPlant.Text;
@@ -360,10 +360,10 @@ namespace SAP_NET_App
 
         private void DatabaseDownloads_FormClosed(object sender, FormClosedEventArgs e)
         {
-            string checkedItemsWorkorders = string.Empty;
+            string checkedItemsScope = string.Empty;
             for (int i = 0; i < checkedListBoxScope.CheckedIndices.Count; i++)
-                checkedItemsWorkorders += (string.IsNullOrEmpty(checkedItemsWorkorders) ? string.Empty : ",") + Convert.ToString(checkedListBoxScope.CheckedIndices[i]);
-            Properties.Settings.Default.CheckedItemsScope = checkedItemsWorkorders;
+                checkedItemsScope += (string.IsNullOrEmpty(checkedItemsScope) ? string.Empty : ",") + Convert.ToString(checkedListBoxScope.CheckedIndices[i]);
+            Properties.Settings.Default.CheckedItemsScope = checkedItemsScope;
             Properties.Settings.Default.Save();
         }
 

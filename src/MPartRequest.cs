@@ -116,8 +116,8 @@ namespace SAP_NET_App
                     rfcFunction.Invoke(rfcDestination);
                     IRfcTable materialTable = rfcFunction.GetTable("DATA");
                     Int32 y = materialTable.Count;
-                    decimal testPB = y > 0 ? (decimal)pbSections / y : 0;
-                    decimal testCount = testPB;
+                    decimal pbStep = y > 0 ? (decimal)pbSections / y : 0;
+                    decimal pbValue = pbStep;
                     foreach (IRfcStructure line in materialTable)
                     {
                         String tempLine = line.GetValue("WA").ToString();
@@ -152,8 +152,8 @@ namespace SAP_NET_App
                         dt.Rows.Add(dr);
                         x++;
                         Debug.WriteLine("ZTPT_PART_REQT row: " + x.ToString());
-                        bw.ReportProgress(Convert.ToInt32(testCount));
-                        testCount += testPB;
+                        bw.ReportProgress(Convert.ToInt32(pbValue));
+                        pbValue += pbStep;
                     }
                     json.serialize(dt, "ZTPT_PART_REQT");
                 }

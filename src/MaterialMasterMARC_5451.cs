@@ -114,13 +114,13 @@ namespace SAP_NET_App
             // dt1 order is MATNR, WERKS, PSTAT, MMSTA, DISMM, BESKZ, SOBSL, SERNP, SBDKZ
             materialArray = LoadMaterial545VArray(destinationName);
             Int32 matCount = materialArray.Count;
-            decimal testPB = matCount > 0 ? (decimal)pbSections / matCount : 0;
-            decimal testCount = testPB;
+            decimal pbStep = matCount > 0 ? (decimal)pbSections / matCount : 0;
+            decimal pbValue = pbStep;
             for (Int32 i = 0; i < materialArray.Count; i++) 
             {
                 dt1 = GetMaterialMaster5451(destinationName, materialArray[i], "5451");
-                bw.ReportProgress(Convert.ToInt32(testCount));
-                testCount += testPB;
+                bw.ReportProgress(Convert.ToInt32(pbValue));
+                pbValue += pbStep;
                 if (dt1 != null)
                 {
                     dt2.Merge(dt1);

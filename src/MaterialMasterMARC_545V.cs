@@ -81,8 +81,8 @@ namespace SAP_NET_App
                     rfcFunction.Invoke(rfcDestination);
                     IRfcTable materialTable = rfcFunction.GetTable("DATA");
                     Int32 y = materialTable.Count;
-                    decimal testPB = y > 0 ? (decimal)pbSections / y : 0;
-                    decimal testCount = testPB;
+                    decimal pbStep = y > 0 ? (decimal)pbSections / y : 0;
+                    decimal pbValue = pbStep;
                     foreach (IRfcStructure line in materialTable)
                     {
                         String tempLine = line.GetValue("WA").ToString();
@@ -103,8 +103,8 @@ namespace SAP_NET_App
                         dr["HERKL"] = splitLine[12].ToString().Trim();
                         dr["HERKR"] = splitLine[13].ToString();
                         dt.Rows.Add(dr);
-                        bw.ReportProgress(Convert.ToInt32(testCount));
-                        testCount += testPB;
+                        bw.ReportProgress(Convert.ToInt32(pbValue));
+                        pbValue += pbStep;
                     }
                     json.serialize(dt, "MARC_" + plant);
                 }

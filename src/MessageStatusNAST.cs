@@ -74,8 +74,8 @@ namespace SAP_NET_App
                     rfcFunction.Invoke(rfcDestination);
                     IRfcTable materialTable = rfcFunction.GetTable("DATA");
                     Int32 y = materialTable.Count;
-                    decimal testPB = y > 0 ? (decimal)pbSections / y : 0;
-                    decimal testCount = testPB;
+                    decimal pbStep = y > 0 ? (decimal)pbSections / y : 0;
+                    decimal pbValue = pbStep;
                     foreach (IRfcStructure line in materialTable)
                     {
                         String tempLine = line.GetValue("WA").ToString();
@@ -94,8 +94,8 @@ namespace SAP_NET_App
                         dr["VSTAT"] = splitLine[10].ToString().Trim();
                         dt.Rows.Add(dr);
                         x++;
-                        bw.ReportProgress(Convert.ToInt32(testCount));
-                        testCount += testPB;
+                        bw.ReportProgress(Convert.ToInt32(pbValue));
+                        pbValue += pbStep;
                     }
                     json.serialize(dt, "NAST");
                 }

@@ -119,7 +119,7 @@ namespace SAP_NET_App
             this.linkLabelResetFilter.TabIndex = 6;
             this.linkLabelResetFilter.TabStop = true;
             this.linkLabelResetFilter.Text = "reset filter";
-            this.linkLabelResetFilter.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.linkLabelResetFilter.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelResetFilter_LinkClicked);
             // 
             // buttonDelete
             // 
@@ -269,7 +269,7 @@ namespace SAP_NET_App
             this.buttonCreateQty.TabIndex = 17;
             this.buttonCreateQty.Text = "Create Qty. Proc.";
             this.buttonCreateQty.UseVisualStyleBackColor = true;
-            this.buttonCreateQty.Click += new System.EventHandler(this.button1_Click);
+            this.buttonCreateQty.Click += new System.EventHandler(this.buttonCreateQty_Click);
             // 
             // buttonCreateSel
             // 

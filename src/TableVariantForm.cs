@@ -93,8 +93,8 @@ namespace SAP_NET_App
                 item.WP = row[2].ToString();
                 item.Material = row[3].ToString();
                 item.Quantity = row[4].ToString();
-                SAPTableVariantConnection solo = new SAPTableVariantConnection();
-                solo.updateSingleItem(item);
+                SAPTableVariantConnection updater = new SAPTableVariantConnection();
+                updater.updateSingleItem(item);
             }
         }
 
@@ -106,8 +106,8 @@ namespace SAP_NET_App
             {
                 allOrders.Add(row[1].ToString());
             }
-            List<string> allUniPO = allOrders.Distinct().ToList();
-            foreach (string pItem in allUniPO)
+            List<string> allUniOrders = allOrders.Distinct().ToList();
+            foreach (string pItem in allUniOrders)
             {
                 comboBoxSalesOrder.Items.Add(pItem);
             }
@@ -174,7 +174,7 @@ namespace SAP_NET_App
             }
         }
 
-        private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkLabelResetFilter_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             dv = new DataView(dtc) { RowFilter = string.Empty };
             dataGridView1.DataSource = dv;
@@ -242,8 +242,8 @@ namespace SAP_NET_App
             }
             string WorkPackage = comboBoxWorkPackageDep.SelectedItem.ToString();
             //1. Load and check Selection Procedures
-            SAP_NET_App.TestDataPR.MaintainDependencies mainMaintainDependenciesMaintainer = new SAP_NET_App.TestDataPR.MaintainDependencies();
-            DataTable MainDepResults = mainMaintainDependenciesMaintainer.loadDependencies(tables, WorkPackage);
+            SAP_NET_App.TestDataPR.MaintainDependencies mainDependenciesMaintainer = new SAP_NET_App.TestDataPR.MaintainDependencies();
+            DataTable MainDepResults = mainDependenciesMaintainer.loadDependencies(tables, WorkPackage);
             foreach (DataRow row in MainDepResults.Rows)
             {
                 String lastChars = row[0].ToString().Substring(row[0].ToString().Length - 3, 3);
@@ -291,7 +291,7 @@ namespace SAP_NET_App
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonCreateQty_Click(object sender, EventArgs e)
         {
             bool DepStatus = false;
             String[] tables = textBoxPO_MaterialList.Text.Split('\n');

@@ -25,20 +25,20 @@ namespace SAP_NET_App.TestDataPR
                 if (rfcDestination != null)
                 {
 
-                    IRfcFunction m = repo.CreateFunction("BAPI_HU_CREATE");
+                    IRfcFunction createHu = repo.CreateFunction("BAPI_HU_CREATE");
                     IRfcFunction bapiCommit = repo.CreateFunction("BAPI_TRANSACTION_COMMIT");
 
                     bapiCommit.SetValue("WAIT", "X");
-                    IRfcStructure headerproposal = m.GetStructure("HEADERPROPOSAL");
+                    IRfcStructure headerproposal = createHu.GetStructure("HEADERPROPOSAL");
                     headerproposal.SetValue("HU_STATUS_INIT", "A");
                     headerproposal.SetValue("PACK_MAT", "PT_CRATE");
 
                     RfcSessionManager.BeginContext(rfcDestination);
                     try
                     {
-                        m.Invoke(rfcDestination);
+                        createHu.Invoke(rfcDestination);
                         bapiCommit.Invoke(rfcDestination);
-                        IRfcStructure huHeader = m.GetStructure("HUHEADER");
+                        IRfcStructure huHeader = createHu.GetStructure("HUHEADER");
                         string HUEXID = huHeader.GetValue("HU_EXID").ToString();
 
                         rfcTableContent.Columns.Add("Test");
@@ -117,16 +117,16 @@ namespace SAP_NET_App.TestDataPR
                         bapiCommit.SetValue("WAIT", "X");
 
                         packHu.SetValue("HUKEY", "0000000000" + hu);
-                        IRfcStructure helpValues = packHu.GetStructure("ITEMPROPOSAL");
-                        helpValues.SetValue("HU_ITEM_TYPE", "1");
-                        helpValues.SetValue("PACK_QTY", packingList[i].Menge);
-                        helpValues.SetValue("MATERIAL", packingList[i].Material);
-                        helpValues.SetValue("PLANT", "5451");
-                        helpValues.SetValue("STGE_LOC", packingList[i].SLoc);
+                        IRfcStructure itemProposal = packHu.GetStructure("ITEMPROPOSAL");
+                        itemProposal.SetValue("HU_ITEM_TYPE", "1");
+                        itemProposal.SetValue("PACK_QTY", packingList[i].Menge);
+                        itemProposal.SetValue("MATERIAL", packingList[i].Material);
+                        itemProposal.SetValue("PLANT", "5451");
+                        itemProposal.SetValue("STGE_LOC", packingList[i].SLoc);
                         if (!packingList[i].SalesOrder.Equals(""))
                         {
-                            helpValues.SetValue("SPEC_STOCK", "E");
-                            helpValues.SetValue("SP_STCK_NO", packingList[i].SalesOrder + "0" + packingList[i].SalesOrderItem);
+                            itemProposal.SetValue("SPEC_STOCK", "E");
+                            itemProposal.SetValue("SP_STCK_NO", packingList[i].SalesOrder + "0" + packingList[i].SalesOrderItem);
                         }
 
                         RfcSessionManager.BeginContext(rfcDestination);

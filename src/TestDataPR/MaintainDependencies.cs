@@ -81,11 +81,11 @@ namespace SAP_NET_App.TestDataPR
                         
                         //SEL/SPR
 
-                        IRfcTable dependencySour = dependencyFunc["SOURCE"].GetTable();
+                        IRfcTable dependencySource = dependencyFunc["SOURCE"].GetTable();
 
-                        IRfcStructure newRow1 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow2 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow3 = dependencySour.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow1 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow2 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow3 = dependencySource.Metadata.LineType.CreateStructure();
 
                         newRow1.SetValue("LINE_NO", "0001");
                         newRow1.SetValue("LINE", "TABLE ORDER_BOM_QTY (VC_REF_ORDER = $ROOT.VC_REF_ORDER,");
@@ -96,23 +96,23 @@ namespace SAP_NET_App.TestDataPR
                         newRow3.SetValue("LINE_NO", "0003");
                         newRow3.SetValue("LINE", "VC_REF_PT_NUM = '" + material + "').");
 
-                        dependencySour.Insert(newRow3);
-                        dependencySour.Insert(newRow2);
-                        dependencySour.Insert(newRow1);
+                        dependencySource.Insert(newRow3);
+                        dependencySource.Insert(newRow2);
+                        dependencySource.Insert(newRow1);
                     } else if (type.Equals("7"))
                     {
                         //QTY/MPR
 
-                        IRfcTable dependencySour = dependencyFunc["SOURCE"].GetTable();
+                        IRfcTable dependencySource = dependencyFunc["SOURCE"].GetTable();
 
-                        IRfcStructure newRow1 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow2 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow3 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow4 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow5 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow6 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow7 = dependencySour.Metadata.LineType.CreateStructure();
-                        IRfcStructure newRow8 = dependencySour.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow1 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow2 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow3 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow4 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow5 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow6 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow7 = dependencySource.Metadata.LineType.CreateStructure();
+                        IRfcStructure newRow8 = dependencySource.Metadata.LineType.CreateStructure();
 
                         newRow1.SetValue("LINE_NO", "0001");
                         newRow1.SetValue("LINE", "* Table Read");
@@ -138,14 +138,14 @@ namespace SAP_NET_App.TestDataPR
                         newRow8.SetValue("LINE_NO", "0008");
                         newRow8.SetValue("LINE", "IF $SELF.VC_REF_PT_QTY SPECIFIED");
 
-                        dependencySour.Insert(newRow8);
-                        dependencySour.Insert(newRow7);
-                        dependencySour.Insert(newRow6);
-                        dependencySour.Insert(newRow5);
-                        dependencySour.Insert(newRow4);
-                        dependencySour.Insert(newRow3);
-                        dependencySour.Insert(newRow2);
-                        dependencySour.Insert(newRow1);
+                        dependencySource.Insert(newRow8);
+                        dependencySource.Insert(newRow7);
+                        dependencySource.Insert(newRow6);
+                        dependencySource.Insert(newRow5);
+                        dependencySource.Insert(newRow4);
+                        dependencySource.Insert(newRow3);
+                        dependencySource.Insert(newRow2);
+                        dependencySource.Insert(newRow1);
                     }
 
                     dependencyFunc.Invoke(rfcDestination);

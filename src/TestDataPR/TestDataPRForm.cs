@@ -26,7 +26,7 @@ namespace SAP_NET_App.TestDataPR
 		private System.Windows.Forms.GroupBox groupBoxPR;
 		private System.Windows.Forms.RadioButton radioButtonMPartRequest;
 		private System.Windows.Forms.RadioButton radioButtonPartRequest;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button buttonCaptureLabor;
 		private System.Windows.Forms.TabPage tabPage3;
 		private System.Windows.Forms.Label labelHU_Result;
 		private System.Windows.Forms.Button buttonCreateHU;
@@ -259,7 +259,7 @@ namespace SAP_NET_App.TestDataPR
 				textBoxPO_Ret.Text = ret;
 			}
 		}
-		void button1_Click(object sender, EventArgs e)
+		void buttonCaptureLabor_Click(object sender, EventArgs e)
 		{
 			CaptureLaborKB21N clb = new CaptureLaborKB21N();
 			clb.captureLabor();
@@ -696,7 +696,7 @@ namespace SAP_NET_App.TestDataPR
 			this.radioButtonMPartRequest = new System.Windows.Forms.RadioButton();
 			this.radioButtonPartRequest = new System.Windows.Forms.RadioButton();
 			this.tabPage2 = new System.Windows.Forms.TabPage();
-			this.button1 = new System.Windows.Forms.Button();
+			this.buttonCaptureLabor = new System.Windows.Forms.Button();
 			this.tabPage3 = new System.Windows.Forms.TabPage();
 			this.labelCountRowsText = new System.Windows.Forms.Label();
 			this.labelCountRows = new System.Windows.Forms.Label();
@@ -861,7 +861,7 @@ namespace SAP_NET_App.TestDataPR
 			// 
 			// tabPage2
 			// 
-			this.tabPage2.Controls.Add(this.button1);
+			this.tabPage2.Controls.Add(this.buttonCaptureLabor);
 			this.tabPage2.Location = new System.Drawing.Point(4, 22);
 			this.tabPage2.Name = "tabPage2";
 			this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
@@ -870,15 +870,15 @@ namespace SAP_NET_App.TestDataPR
 			this.tabPage2.Text = "Capture Labor";
 			this.tabPage2.UseVisualStyleBackColor = true;
 			// 
-			// button1
+			// buttonCaptureLabor
 			// 
-			this.button1.Location = new System.Drawing.Point(34, 29);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(75, 23);
-			this.button1.TabIndex = 0;
-			this.button1.Text = "button1";
-			this.button1.UseVisualStyleBackColor = true;
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.buttonCaptureLabor.Location = new System.Drawing.Point(34, 29);
+			this.buttonCaptureLabor.Name = "buttonCaptureLabor";
+			this.buttonCaptureLabor.Size = new System.Drawing.Size(75, 23);
+			this.buttonCaptureLabor.TabIndex = 0;
+			this.buttonCaptureLabor.Text = "button1";
+			this.buttonCaptureLabor.UseVisualStyleBackColor = true;
+			this.buttonCaptureLabor.Click += new System.EventHandler(this.buttonCaptureLabor_Click);
 			// 
 			// tabPage3
 			// 

@@ -58,7 +58,7 @@ namespace SAP_NET_App.Tests
             packages.SelectedItem = "VC_CYC-I-WP08";
             Assert.Equal(new[] { "3" }, Visible(form).Select(r => r.Split(':')[0]));
 
-            Sap.Call(form, "linkLabel1_LinkClicked", null, null);
+            Sap.Call(form, "linkLabelResetFilter_LinkClicked", null, null);
             Assert.Equal(5, Visible(form).Length);
             Assert.Equal("", orders.Text);
             packages.SelectedItem = "VC_ELE-I-WPEP";
@@ -133,7 +133,7 @@ namespace SAP_NET_App.Tests
             Sap.Reset();
             var form = Dependencies("231201\n231305", "PT-ECO-0855", "VC_CYC-I-WP08");
             Sap.Click(form, "buttonCreateSel_Click");
-            Sap.Click(form, "button1_Click");
+            Sap.Click(form, "buttonCreateQty_Click");
             Assert.Equal("done", Sap.Field<Label>(form, "labelStatusSel").Text);
             Assert.Equal("done", Sap.Field<Label>(form, "labelStatusQty").Text);
 
@@ -162,7 +162,7 @@ namespace SAP_NET_App.Tests
         {
             Sap.Reset();
             var form = Dependencies("231201\n231305", "PT-ECO-0855", "VC_ELE-I-WPEP");
-            Sap.Click(form, "button1_Click");
+            Sap.Click(form, "buttonCreateQty_Click");
             Sap.Click(form, "buttonFinalCheck_Click");
             Assert.Equal("ELE_231201_SEL / T:5 / Status:1\r\n", Sap.Field<TextBox>(form, "textBoxMainDepResults").Text);
             Assert.Equal("ELE_231201_QTY / T:7 / Status:2\r\nELE_231305_QTY / T:7 / Status:2\r\n", Sap.Field<TextBox>(form, "textBoxMainDepResultsQty").Text);

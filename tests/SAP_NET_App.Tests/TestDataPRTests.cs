@@ -99,7 +99,7 @@ namespace SAP_NET_App.Tests
         public void CaptureLaborPostsAnActivityAllocation()
         {
             Sap.Reset();
-            Sap.Click(new TestDataPRForm(), "button1_Click");
+            Sap.Click(new TestDataPRForm(), "buttonCaptureLabor_Click");
             var item = Sap.Table("COEP").Single();
             Assert.Equal("1000000001", (string)item["BELNR"]);
             Assert.Equal("K-00108-0010", (string)item["POSID"]);
